@@ -1,0 +1,71 @@
+using System;
+
+namespace GalmeRel
+{
+    public struct IntersectInformation : IEquatable<IntersectInformation>
+    {
+        public float Distance;
+        public Float3 Point;
+        public uint PrimitiveIndex;
+        public float U;
+        public float V;
+
+        /// <summary>
+        /// Uses the tolerant Equals, which is not transitive.
+        /// </summary>
+        public static bool operator ==(IntersectInformation left, IntersectInformation right)
+        {
+            return Equals(right, left);
+        }
+
+        public static bool operator !=(IntersectInformation left, IntersectInformation right)
+        {
+            return !Equals(right, left);
+        }
+
+        /// <summary>
+        /// The hash sums the exact bit hashes, but equality allows a 1e-5 tolerance. Values that
+        /// are equal can hash differently, so hashed collections may keep both.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return PrimitiveIndex.GetHashCode() + U.GetHashCode() + V.GetHashCode() + Distance.GetHashCode();
+        }
+
+        public override bool Equals(object value)
+        {
+            if (value == null)
+            {
+                return false;
+            }
+
+            if (!(value is IntersectInformation))
+            {
+                return false;
+            }
+
+            return Equals((IntersectInformation)value);
+        }
+
+        /// <summary>
+        /// Point is not compared; only index, U, V and Distance decide equality.
+        /// </summary>
+        public bool Equals(IntersectInformation other)
+        {
+            const double k_epsilon = 1e-5;
+            return this.PrimitiveIndex == other.PrimitiveIndex &&
+                Math.Abs(this.U - other.U) < k_epsilon &&
+                Math.Abs(this.V - other.V) < k_epsilon &&
+                Math.Abs(this.Distance - other.Distance) < k_epsilon;
+        }
+
+        public static bool Equals(ref IntersectInformation right, ref IntersectInformation left)
+        {
+            const double k_epsilon = 1e-5;
+            return right.PrimitiveIndex == left.PrimitiveIndex &&
+                Math.Abs(right.U - left.U) < k_epsilon &&
+                Math.Abs(right.V - left.V) < k_epsilon &&
+                Math.Abs(right.Distance - left.Distance) < k_epsilon;
+        }
+    }
+}

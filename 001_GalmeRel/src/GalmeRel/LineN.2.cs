@@ -1,0 +1,83 @@
+using System;
+using JetBrains.Annotations;
+using GalmeRel.Shapes2;
+
+namespace GalmeRel {
+	public class LineN<T> where T : IVector<T>, IEpsilonEquatable<T, float> {
+		public readonly T Direction;
+		public readonly T SecondPoint;
+		public readonly T Start;
+
+		public LineN (T start, T direction) {
+			Start = start;
+			// A near-zero direction cannot be normalized, so it throws.
+			if (MathF.EpsilonEquals(direction.Length (), 0, 0.00001f)) {
+				throw new UnknownAlgorithmProblemException ();
+			}
+			Direction = direction.Normalize();
+			// Direction is unit length, so SecondPoint is always exactly one unit from Start.
+			SecondPoint = Start.Add (Direction);
+		}
+
+		[Pure]
+		public T CalculatePoint(float t) {
+			return Start.Add(Direction.Scale(t));
+		}
+
+		[Pure]
+		public T GetNearestPoint(T point) {
+			var rayOrig = this.Start;     // ray origin
+			var d = this.Direction;       // ray direction
+			var origTargVector = rayOrig.Subtract(point);
+			// Removes the component along the direction from the offset, leaving only the
+			// perpendicular part. Adding that to the point gives the foot of the perpendicular on
+			// the line.
+			var tmp = origTargVector.Subtract(d.Scale(VectorExtensions.Dot (origTargVector, d)));
+			var res = point.Add(tmp);
+			return res;
+		}
+
+		[Pure]
+		public bool IsNormalized (float epsilon) {
+			return MathF.EpsilonEquals(Start[0], 0, epsilon);
+		}
+
+		[Pure]
+		public bool IsParallelTo(LineN<T> other, float epsilon = 1e-06f) {
+			// Works only because directions are unit length, so opposite directions are exact
+			// negatives of each other.
+			return Direction.EpsilonEquals (other.Direction, epsilon) || Direction.EpsilonEquals (other.Direction.Scale(-1f), epsilon);
+		}
+
+		[Pure]
+		public bool IsSameAs(LineN<T> other, float epsilon) {
+			if (!IsParallelTo(other, epsilon)) return false;
+			// Both lines are moved to their point where coordinate 0 is zero, so the same line has
+			// the same start. Lines whose direction[0] is zero divide by zero here.
+			var start = this.Normalize (epsilon).Start;
+			return start.EpsilonEquals(other.Normalize(epsilon).Start, epsilon);
+		}
+
+		[Pure]
+		public LineN<T> Normalize(float epsilon = 0.0f) {
+			if (this.IsNormalized(epsilon)) {
+				return this;
+			}
+			var vals = new float[Start.Dimensions];
+			for (int i = 1; i < Start.Dimensions; i++) {
+				// Slides Start along the line by -Start[0]/Direction[0], giving the point where
+				// coordinate 0 equals zero.
+				vals [i] = Start [i] - (Start [0]*Direction [i])/Direction [0];
+			}
+			return new LineN<T>(Start.Make (vals), this.Direction);
+		}
+
+		[Pure]
+		public float TForPoint(T point, float epsilon) {
+			if (MathF.EpsilonEquals(Direction[0], 1f, epsilon)) {
+				return (-Start [1])/Direction [1];
+			}
+			return (0 - Start [0])/Direction [0];
+		}
+	}
+}

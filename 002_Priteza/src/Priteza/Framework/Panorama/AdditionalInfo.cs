@@ -1,0 +1,7 @@
+namespace Priteza.Framework.Panorama
+{
+    public class AdditionalInfo
+    {
+        public string Info { get; set; }
+    }
+}
