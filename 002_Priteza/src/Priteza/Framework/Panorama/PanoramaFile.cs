@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using MyGeom;
 using System.IO;
 using Priteza.Datamodel.Architect;
 using Priteza.Framework.Panorama.Rendering;
 using Priteza.Framework.Util;
 using System.Drawing.Imaging;
 using System.Drawing;
-using System.Windows;
 using Priteza.Serialization.Xml;
 
 namespace Priteza.Framework.Panorama
@@ -694,11 +692,9 @@ namespace Priteza.Framework.Panorama
                 m_MainPreview.Dispose();
                 m_MainPreview = null;
             }
-            // The getter returns a clone, so what is disposed here is that clone, not the stored
-            // logo.
-            if (CompanyLogo != null)
+            if (m_CompanyLogo != null)
             {
-                CompanyLogo.Dispose();
+                m_CompanyLogo.Dispose();
             }
             foreach (var panoramaVariation in m_PanoramaVariations)
             {
