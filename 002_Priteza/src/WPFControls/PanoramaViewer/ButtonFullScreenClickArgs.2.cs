@@ -1,5 +1,4 @@
 using System.Windows;
-using UsefulStuff;
 using System.Windows.Controls;
 
 

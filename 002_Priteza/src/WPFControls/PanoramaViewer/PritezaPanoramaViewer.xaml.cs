@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Windows.Media.Imaging;
 
 using Priteza.Framework.Panorama;
-using Priteza.Framework.Panorama.Model;
 using Priteza.Utils.WPF;
 
 namespace WPFControls.PanoramaViewer

@@ -11,7 +11,7 @@ namespace Priteza.PritezaViewer.Layout.Panorama
  
         public string Name
         {
-            get { return "PanoramaDocumentProvider"; }
+            get { return PanoramaFile.EXTENSION; }
         }
 
         public ViewerLayout Layout
