@@ -1,6 +1,10 @@
 using System;
 using System.Globalization;
 using JetBrains.Annotations;
+using Alpha;
+using GalmeRel.Planes;
+using GalmeRel.Shapes2;
+using VeltaZa.Math;
 
 namespace GalmeRel
 {
@@ -40,7 +44,7 @@ namespace GalmeRel
         /// </summary>
         public static ContainmentType Contains(BoundingSphere sphere, BoundingBoxN<Float3> box)
         {
-            if (!Intersect.s(box, sphere))
+            if (!Intersect.Intersects(box, sphere))
             {
                 return ContainmentType.Disjoint;
             }
@@ -250,7 +254,7 @@ namespace GalmeRel
         /// <returns>Whether the two objects intersected.</returns>
         public static bool Intersects(BoundingSphere sphere, GalmeRel.Shapes2.Ray<Float3> ray, out float distance)
         {
-            return Intersect.s(ray, sphere, out distance);
+            return Intersect.Intersects(ray, sphere, out distance);
         }
 
         /// <summary>

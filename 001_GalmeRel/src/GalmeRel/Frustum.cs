@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
 using GalmeRel.Planes;
+using VeltaZa.Math;
 
 namespace GalmeRel {
 	/// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using GalmeRel.Planes;
-using GalmeRel.Rays;
+using Alpha;
 using GalmeRel.Shapes2;
 
 namespace GalmeRel {

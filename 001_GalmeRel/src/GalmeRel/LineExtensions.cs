@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Alpha;
 using JetBrains.Annotations;
 using GalmeRel.Shapes2;
 

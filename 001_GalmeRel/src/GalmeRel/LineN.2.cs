@@ -1,4 +1,5 @@
 using System;
+using Alpha;
 using JetBrains.Annotations;
 using GalmeRel.Shapes2;
 

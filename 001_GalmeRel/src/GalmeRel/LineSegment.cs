@@ -1,4 +1,5 @@
 using System;
+using Alpha;
 using GalmeRel.Shapes2;
 
 namespace GalmeRel {

@@ -122,12 +122,13 @@ namespace GalmeRel
                 result[item.PrimitiveIndex] |= item.Kind;
             }
 
-            // Here i and j are positions within the group, and they are used as triangle indices
-            // through i*3 and j*3.
+            // i and j are positions within the group; the triangles they name are the entries'
+            // PrimitiveIndex values.
             foreach (var commonEdgesGroup in allCommonEdgesGroups.Where(commonEdgesGroup => commonEdgesGroup.Count > 1))
             {
                 for (int i = 0; i < commonEdgesGroup.Count; i++)
                 {
+                    var triangleI = commonEdgesGroup[i].PrimitiveIndex;
                     var ii = commonEdgesGroup[i].Kind & (TriangularMeshEdgeKind.Side1 | TriangularMeshEdgeKind.Side2 | TriangularMeshEdgeKind.Side3);
                     if (ii == TriangularMeshEdgeKind.None)
                     {
@@ -139,17 +140,17 @@ namespace GalmeRel
                     switch (ii)
                     {
                         case TriangularMeshEdgeKind.Side1:
-                            cur = new[] { indexes[i * 3 + 0], indexes[i * 3 + 1] };
+                            cur = new[] { indexes[triangleI * 3 + 0], indexes[triangleI * 3 + 1] };
                             curVecs = new[] { vertexes[cur[0]], vertexes[cur[1]] };
                             break;
 
                         case TriangularMeshEdgeKind.Side2:
-                            cur = new[] { indexes[i * 3 + 1], indexes[i * 3 + 2] };
+                            cur = new[] { indexes[triangleI * 3 + 1], indexes[triangleI * 3 + 2] };
                             curVecs = new[] { vertexes[cur[0]], vertexes[cur[1]] };
                             break;
 
                         case TriangularMeshEdgeKind.Side3:
-                            cur = new[] { indexes[i * 3 + 2], indexes[i * 3 + 0] };
+                            cur = new[] { indexes[triangleI * 3 + 2], indexes[triangleI * 3 + 0] };
                             curVecs = new[] { vertexes[cur[0]], vertexes[cur[1]] };
                             break;
 
@@ -164,6 +165,7 @@ namespace GalmeRel
                             continue;
                         }
 
+                        var triangleJ = commonEdgesGroup[j].PrimitiveIndex;
                         for (int k = 0; k < 2; k++)
                         {
                             var currentIndex = cur[k];
@@ -171,7 +173,7 @@ namespace GalmeRel
 
                             for (int l = 0; l < 3; l++)
                             {
-                                var commontIndex = indexes[j * 3 + l];
+                                var commontIndex = indexes[triangleJ * 3 + l];
                                 var commontPosition = vertexes[commontIndex];
 
                                 if (currentIndex == commontIndex || currentPosition.EpsilonEquals(commontPosition, PointEqualityEpsilon))
@@ -180,26 +182,26 @@ namespace GalmeRel
 
                                     // Vertex flags are not added at the ends of a side that is
                                     // already marked on that triangle.
-                                    if ((result[j] & TriangularMeshEdgeKind.Side1) == TriangularMeshEdgeKind.Side1)
+                                    if ((result[triangleJ] & TriangularMeshEdgeKind.Side1) == TriangularMeshEdgeKind.Side1)
                                     {
                                         // Delete Vertex1 and Vertex2
                                         kind &= ~(TriangularMeshEdgeKind.Vertex1 | TriangularMeshEdgeKind.Vertex2);
                                     }
 
-                                    if ((result[j] & TriangularMeshEdgeKind.Side2) == TriangularMeshEdgeKind.Side2)
+                                    if ((result[triangleJ] & TriangularMeshEdgeKind.Side2) == TriangularMeshEdgeKind.Side2)
                                     {
                                         // Delete Vertex2 and Vertex3
                                         kind &= ~(TriangularMeshEdgeKind.Vertex2 | TriangularMeshEdgeKind.Vertex3);
                                     }
 
 
-                                    if ((result[j] & TriangularMeshEdgeKind.Side3) == TriangularMeshEdgeKind.Side3)
+                                    if ((result[triangleJ] & TriangularMeshEdgeKind.Side3) == TriangularMeshEdgeKind.Side3)
                                     {
                                         // Delete Vertex3 and Vertex1
                                         kind &= ~(TriangularMeshEdgeKind.Vertex1 | TriangularMeshEdgeKind.Vertex3);
                                     }
 
-                                    result[j] |= kind;
+                                    result[triangleJ] |= kind;
 
                                     // Only the first matching corner of triangle j is flagged for
                                     // each endpoint.

@@ -154,17 +154,17 @@ namespace GalmeRel
             Float3 direction = ray.Direction;
 
             // The ray is moved into mesh space with the inverse transform, so the triangles are
-            // tested untransformed. transform is a by-value copy, so the caller's matrix is
-            // unchanged.
-            transform.Invert();
+            // tested untransformed; transform itself still maps hit points back to the world.
+            Float4x4 inverse = transform;
+            inverse.Invert();
 
-            origin = Float3.TransformCoordinate(origin, transform);
-            direction = Float3.TransformNormal(direction, transform);
+            origin = Float3.TransformCoordinate(origin, inverse);
+            direction = Float3.TransformNormal(direction, inverse);
 
             Ray<Float3> ray2 = new Ray<Float3>(origin, direction);
 
             // The coarse test uses the world-space ray against the world-space sphere.
-            if(Intersect.IntersectRayBoundingSphere(ray, volume, out dist))
+            if(Intersect.Intersects(ray, volume, out dist))
             {
                 if(Indices != null && Indices.Length > 0)
                 {
@@ -177,10 +177,10 @@ namespace GalmeRel
                         float u;
                         float v;
 
-                        if(Intersect.IntersectRayTriangle(ray2, v0, v1, v2, out dist, out u, out v))
+                        if(Intersect.Intersects(ray2, v0, v1, v2, out dist, out u, out v))
                         {
-                            // The barycentric u and v rebuild the hit point in mesh space.
-                            Float3 p = (1f - u - v) * v0 + u * v1 + v * v2;
+                            // Intersect weights v2 by u and v1 by v; this rebuilds the hit in mesh space.
+                            Float3 p = (1f - u - v) * v0 + v * v1 + u * v2;
                             Float3 wp = Float3.TransformCoordinate(p, transform);
 
                             IntersectInformation hit = new IntersectInformation()
@@ -209,11 +209,12 @@ namespace GalmeRel
                         float u;
                         float v;
 
-                        if(Intersect.IntersectRayTriangle(ray2, v0, v1, v2, out dist, out u, out v))
+                        if(Intersect.Intersects(ray2, v0, v1, v2, out dist, out u, out v))
                         {
                             IntersectInformation hit = new IntersectInformation()
                             {
                                 Distance = dist,
+                                Point = Float3.TransformCoordinate((1f - u - v) * v0 + v * v1 + u * v2, transform),
                                 PrimitiveIndex = i / 3,
                                 U = u,
                                 V = v

@@ -444,10 +444,10 @@ namespace GalmeRel.Shapes2 {
         private static string ToIntersectionTestCode(Area<Float2> a, Area<Float2> b, float c) {
             StringBuilder sb = new StringBuilder();
             sb.AppendFormat("[Test] public void SemiSyntheticIntersectionTest{1}() {{var epsilon = {0}f; var area1 = new Area<Float2>(", c, DateTime.Now.ToString("yyMMddhhmmss"));
-            sb.Append(a.GetSegments().ToCsharpConstruction());
+            sb.Append(Bezier.ToCsharpConstruction(a.GetSegments()));
             sb.Append(");");
             sb.Append("var area2 = new Area<Float2>(");
-            sb.Append(b.GetSegments().ToCsharpConstruction());
+            sb.Append(Bezier.ToCsharpConstruction(b.GetSegments()));
             sb.Append("); try{var intersection = area1.Intersection(area2, epsilon).ToArray(); Assert.AreEqual(1, intersection.Length);}catch(InvalidOperationException){Bezier2DRenderer.Render(area1, area2);throw;}}");
             return sb.ToString();
         }

@@ -77,7 +77,7 @@ namespace GalmeRel.Shapes2
 		{
 			var p = points.ToArray();
 
-			return new Bezier3<TVector>(p[0], p[1], p[2], p[3]);
+			return new Bezier3<TVector>(p[0], p[3], p[1], p[2]);
 		}
 
 		public static string ToCsharpConstruction<TVector>(IBezier<TVector> bezier)
@@ -262,7 +262,7 @@ namespace GalmeRel.Shapes2
 		public Tuple<IBezier<TVector>, IBezier<TVector>> Subdivide(float t, float overlap)
 		{
 			var subs = NBezier<TVector>.Subdivide(new[] { this.start, this.control1, this.control2, this.end }, t, overlap);
-			return new Tuple<IBezier<TVector>, IBezier<TVector>>(new Bezier3<TVector>(subs.Item1[0], subs.Item1[1], subs.Item1[2], subs.Item1[3]), new Bezier3<TVector>(subs.Item2[0], subs.Item2[1], subs.Item2[2], subs.Item2[3]));
+			return new Tuple<IBezier<TVector>, IBezier<TVector>>(new Bezier3<TVector>(subs.Item1[0], subs.Item1[3], subs.Item1[1], subs.Item1[2]), new Bezier3<TVector>(subs.Item2[0], subs.Item2[3], subs.Item2[1], subs.Item2[2]));
 		}
 
 		public int ControlPointsCount

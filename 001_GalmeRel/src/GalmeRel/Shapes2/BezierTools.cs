@@ -99,7 +99,7 @@ namespace GalmeRel.Shapes2
 		/// <summary>
 		/// Identical curves return no intersections, because they would match everywhere.
 		/// </summary>
-		public static IEnumerable<BezierIntersection<TVector>> FindIntersections<TVector>(IBezier<TVector> bezier1, IBezier<TVector> bezier2, float epsilon)
+		public static IEnumerable<BezierIntersection<TVector>> FindIntersections<TVector>(this IBezier<TVector> bezier1, IBezier<TVector> bezier2, float epsilon)
 			where TVector : IVector<TVector>, IEpsilonEquatable<TVector, float>
 		{
 			if (AreSame(bezier1, bezier2, epsilon))
@@ -117,7 +117,7 @@ namespace GalmeRel.Shapes2
 				.Select(t => new BezierIntersection<TVector>(bezier1, bezier2, t.Item1, t.Item2));
 		}
 
-		public static IEnumerable<RayIntersection<TVector>> FindIntersections<TVector>(IBezier<TVector> bezier, Ray<TVector> ray, float epsilon)
+		public static IEnumerable<RayIntersection<TVector>> FindIntersections<TVector>(this IBezier<TVector> bezier, Ray<TVector> ray, float epsilon)
 			where TVector : IVector<TVector>, IEpsilonEquatable<TVector, float>
 		{
 			var intersections = FindRayIntersectionParameters(
@@ -294,7 +294,7 @@ namespace GalmeRel.Shapes2
 				MaxDepth = depth;
 
 			var boundingBox = bezier.GetBounds();
-			if (!Intersect.RayBox(ray, boundingBox))
+			if (!Intersect.Intersects(ray, boundingBox))
 				yield break;
 
 			if (boundingBox.GetMaxExtent() < epsilon)
