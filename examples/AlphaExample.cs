@@ -19,7 +19,7 @@ namespace Examples
 
         public static void Run()
         {
-            Console.WriteLine("Alpha");
+            Console.WriteLine("== Alpha");
             var pairs = new[] { "a", "b", "c" }.GetCombinations(2);
             Console.WriteLine("  pairs of a, b, c: " + String.Join(" ", pairs.Select(t => String.Concat(t.ToArray())).ToArray()));
 

@@ -30,6 +30,7 @@ namespace Examples
 
         public static void Run()
         {
+            Console.WriteLine("== Panorama file");
             var path = Path.Combine(Path.GetTempPath(), "example" + PanoramaFile.EXTENSION);
             using (var file = new PanoramaFile { Name = "Example bathroom", Author = "Examples" })
             {
