@@ -202,9 +202,9 @@ namespace Alpha {
             while( depth != -1 ) {
                 indices[depth]++;
                 // Each depth's index may not reach the index of the depth above it, which keeps
-                // them strictly falling. Depth 0 stops at list.Count; past that limit the slot is
+                // them strictly falling. Depth 0 stops at or past list.Count; at that limit the slot is
                 // reset and the search backs up one level.
-                if( indices[depth] == ( depth == 0 ? list.Count : indices[depth - 1] + ( allowDuplicates ? 1 : 0 ) ) ) {
+                if( indices[depth] >= ( depth == 0 ? list.Count : indices[depth - 1] + ( allowDuplicates ? 1 : 0 ) ) ) {
                     indices[depth] = allowDuplicates ? -1 : indices.Length - depth - 2;
                     depth--;
                     continue;

@@ -27,6 +27,8 @@ namespace Alpha.Tests
             var list = new[] { 1, 2 };
             Assert.Throws<ArgumentException>(() => list.GetCombinations(0));
             Assert.Empty(list.GetCombinations(3));
+            Assert.Empty(list.GetCombinations(4));
+            Assert.Empty(new int[0].GetCombinations(2));
             Assert.Single(list.GetCombinations());
         }
 

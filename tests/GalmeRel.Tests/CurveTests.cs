@@ -88,6 +88,8 @@ namespace GalmeRel.Tests
 
             Assert.Equal(new Float2(1, 1), NBezier<Float2>.CalculatePoint(points, 0.5f));
             Assert.Equal(5f, NBezier<Float2>.CalculateLength(new[] { new Float2(0, 0), new Float2(3, 4) }, 0.25f), 5);
+            // Float steps of 0.01 would take a last sample past t = 1.
+            Assert.Equal(10f, NBezier<Float2>.CalculateLength(new[] { new Float2(0, 0), new Float2(10, 0) }, 0.01f), 3);
             // The parallel curve lies one unit to the left of the straight line, and so does its
             // point.
             Near(new Float2(1, 1), NBezier<Float2>.CalculatePoint(new[] { new Float2(0, 0), new Float2(2, 0) }, 0.5f, 1f));
@@ -119,6 +121,17 @@ namespace GalmeRel.Tests
         {
             Assert.True(BezierTools.AreSame(Rising(), Rising(), 0.001f));
             Assert.Empty(Rising().FindIntersections(Rising(), 0.01f));
+        }
+
+        [Fact]
+        public void ALineAndACubicFromOneStartPointStillCross()
+        {
+            // Different control point counts are compared by sampling; y = x meets the arch again
+            // at t = (3 - sqrt(3)) / 2 of the arch.
+            var line = Bezier.Make(new Float2(0, 0), new Float2(4, 4));
+
+            Assert.False(BezierTools.AreSame(line, Arch(), 0.01f));
+            Assert.Contains(line.FindIntersections(Arch(), 0.01f), i => i.CalculatePoint().DistanceTo(new Float2(2.785f, 2.785f)) < 0.05f);
         }
 
         [Fact]
@@ -172,6 +185,18 @@ namespace GalmeRel.Tests
         }
 
         [Fact]
+        public void EdgesCutTwiceKeepTheStretchBetweenTheCuts()
+        {
+            var bar = new Area<Float2>(Bezier.MakePolygon(new[] { new Float2(0.5f, -1), new Float2(0.5f, 3), new Float2(1.5f, 3), new Float2(1.5f, -1) }));
+            var intersection = Square(0, 0, 2).Intersection(bar, 0.01f).ToArray();
+
+            Assert.Single(intersection);
+            var bounds = intersection[0].GetBounds();
+            Near(new Float2(0.5f, 0), bounds.Minimum, 0.01f);
+            Near(new Float2(1.5f, 2), bounds.Maximum, 0.01f);
+        }
+
+        [Fact]
         public void DisjointSquaresHaveNoIntersection()
         {
             Assert.Empty(Square(0, 0, 1).Intersection(Square(3, 3, 1), 0.01f));
@@ -222,7 +247,7 @@ namespace GalmeRel.Tests
             var b = Bezier.Make(new Float2(0.5f, 0), new Float2(1.5f, 0));
 
             var e = Assert.Throws<FindBeziersIntersectionException<Float2>>(() => a.FindIntersections(b, 1e-5f).ToArray());
-            Assert.Equal("var epsilon = 1e-05; var bezier1 = Bezier.Make1(new []{new Float2(0f, 0f), new Float2(1f, 0f), }); var bezier2 = Bezier.Make1(new []{new Float2(0.5f, 0f), new Float2(1.5f, 0f), });", e.Message);
+            Assert.Equal("var epsilon = 1e-05f; var bezier1 = Bezier.Make1(new []{new Float2(0f, 0f), new Float2(1f, 0f), }); var bezier2 = Bezier.Make1(new []{new Float2(0.5f, 0f), new Float2(1.5f, 0f), });", e.Message);
         }
 
         [Fact]
@@ -232,10 +257,10 @@ namespace GalmeRel.Tests
             var area = new FindAreaIntersectionException<Float2>(0.5f, square, square);
             var ray = new FindRayBezierIntersectionException<Float3>(0.5f, Bezier.MakeN(new[] { new Float3(0, 0, 0), new Float3(1, 1, 1) }), new Ray<Float3>(new Float3(0, 0, 0), new Float3(1, 0, 0)));
 
-            Assert.StartsWith("var epsilon = 0.5; var area1 = new Area<Float2>(new []{Bezier.Make1(new []{new Float2(1f, 1f), new Float2(0f, 0f), }), ", area.Message);
+            Assert.StartsWith("var epsilon = 0.5f; var area1 = new Area<Float2>(new []{Bezier.Make1(new []{new Float2(1f, 1f), new Float2(0f, 0f), }), ", area.Message);
             Assert.EndsWith("});", area.Message);
             Assert.Contains("var area2 = new Area<Float2>(", area.Message);
-            Assert.Equal("var epsilon = 0.5; var ray = new Ray<Float3>(new Float3(0f, 0f, 0f), new Float3(1f, 0f, 0f));" + Environment.NewLine + "var bezier = Bezier.MakeN(new []{new Float3(0f, 0f, 0f), new Float3(1f, 1f, 1f), });" + Environment.NewLine, ray.Message);
+            Assert.Equal("var epsilon = 0.5f; var ray = new Ray<Float3>(new Float3(0f, 0f, 0f), new Float3(1f, 0f, 0f));" + Environment.NewLine + "var bezier = Bezier.MakeN(new []{new Float3(0f, 0f, 0f), new Float3(1f, 1f, 1f), });" + Environment.NewLine, ray.Message);
         }
 
         [Fact]
@@ -249,7 +274,7 @@ namespace GalmeRel.Tests
         [Fact]
         public void UnknownProblemPrintsOnlyTheEpsilon()
         {
-            Assert.Equal("var epsilon = 0; ", new UnknownAlgorithmProblemException("ignored").Message);
+            Assert.Equal("var epsilon = 0f; ", new UnknownAlgorithmProblemException("ignored").Message);
         }
     }
 }

@@ -110,6 +110,8 @@ namespace GalmeRel.Tests
             Assert.Equal(new Float2(0, 1), line.Direction);
             Assert.Equal(new Float2(1, 2), line.SecondPoint);
             Assert.Equal(new Float2(1, 3), line.CalculatePoint(2));
+            Assert.Equal(2f, line.TForPoint(new Float2(1, 3), 1e-5f));
+            Assert.Equal(3f, new LineN<Float2>(new Float2(1, 1), new Float2(2, 0)).TForPoint(new Float2(4, 1), 1e-5f));
         }
 
         [Fact]
@@ -204,6 +206,8 @@ namespace GalmeRel.Tests
             Assert.All(points, p => Assert.Equal(100f, p.Length(), 3));
             // A step of about 5.7 degrees needs 16 segments for 90 degrees.
             Assert.Equal(17, points.Length);
+            // Four whole steps of 22.5 degrees end on the end point once.
+            Assert.Equal(5, Utils2D.TransformArcToLineSegments(new Float2(0, 0), 0, 90, 1, 1).Length);
         }
     }
 }

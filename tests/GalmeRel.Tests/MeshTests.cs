@@ -199,6 +199,32 @@ namespace GalmeRel.Tests
         }
 
         [Fact]
+        public void OuterSideFlagsTraceTheOutline()
+        {
+            // A 4 by 2 rectangle of two triangles whose shared diagonal is inside; the flagged
+            // sides of the pieces add up to its outline of 12.
+            int[] indexes;
+            Float3[] vertexes, normals;
+            Float2[] texCoords;
+            TriangularMeshEdgeKind[] edges;
+            var corners = new[] { new Float3(0, 0, 0), new Float3(4, 0, 0), new Float3(4, 2, 0), new Float3(0, 2, 0) };
+            var kinds = new[] { TriangularMeshEdgeKind.Side1 | TriangularMeshEdgeKind.Side2, TriangularMeshEdgeKind.Side2 | TriangularMeshEdgeKind.Side3 };
+            TriangleTessellator.Tessellate(3, new[] { 0, 1, 2, 0, 2, 3 }, corners, null, null, kinds, out indexes, out vertexes, out normals, out texCoords, out edges);
+
+            var outline = 0f;
+            for (var i = 0; i < indexes.Length; i += 3)
+            {
+                var a = vertexes[indexes[i]];
+                var b = vertexes[indexes[i + 1]];
+                var c = vertexes[indexes[i + 2]];
+                if ((edges[i / 3] & TriangularMeshEdgeKind.Side1) != 0) outline += Float3.Distance(a, b);
+                if ((edges[i / 3] & TriangularMeshEdgeKind.Side2) != 0) outline += Float3.Distance(b, c);
+                if ((edges[i / 3] & TriangularMeshEdgeKind.Side3) != 0) outline += Float3.Distance(c, a);
+            }
+            Assert.Equal(12f, outline, 4);
+        }
+
+        [Fact]
         public void ShortTrianglePassesThrough()
         {
             int[] indexes;

@@ -160,8 +160,8 @@ namespace GalmeRel.Tests
             Assert.Equal(5f, a.Dot(b));
             Assert.Equal(new Float2(1.5f, 2), a.Lerp(b, 0.5f));
             Assert.Equal(new Float2(0.5f, 0.25f), new Float2(2, 4).Inverse());
-            Assert.True(new Float2(1, 0).PointInSameHalfSpace(new Float2(-1, 0)));
-            Assert.False(new Float2(1, 0).PointInSameHalfSpace(new Float2(1, 0)));
+            Assert.True(new Float2(1, 0).PointInSameHalfSpace(new Float2(0.6f, 0.8f)));
+            Assert.False(new Float2(1, 0).PointInSameHalfSpace(new Float2(-1, 0)));
         }
     }
 }

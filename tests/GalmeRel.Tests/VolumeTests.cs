@@ -70,6 +70,12 @@ namespace GalmeRel.Tests
             Assert.False(a.TryGetIntersection(far, out result));
             Assert.Equal(0.5f, a.GetIntersectionSize(b));
             Assert.Equal(1f, a.GetIntersectionMaxExtent(b));
+            // A nested box: the intersection runs from the later start to the earlier end.
+            var inner = new BoundingBoxN<Float2>(new Float2(0.5f, 0.5f), new Float2(1, 1.5f));
+            Assert.True(a.TryGetIntersection(inner, out result));
+            Assert.Equal(new Float2(1, 1.5f), result.Maximum);
+            Assert.Equal(0.5f, a.GetIntersectionSize(inner));
+            Assert.Equal(1f, inner.GetIntersectionMaxExtent(a));
         }
 
         [Fact]
@@ -258,7 +264,9 @@ namespace GalmeRel.Tests
             var frustum = MakeFrustum();
 
             Assert.Equal(ContainmentType.Contains, frustum.Contains(new Float3(0, 0, -5)));
-            Assert.Equal(ContainmentType.Intersects, frustum.Contains(new Float3(0, 0, -20)));
+            Assert.Equal(ContainmentType.Disjoint, frustum.Contains(new Float3(0, 0, -20)));
+            Assert.Equal(ContainmentType.Disjoint, frustum.Contains(new Float3(0, 0, 5)));
+            Assert.Equal(ContainmentType.Intersects, frustum.Contains(new Float3(5, 0, -5)));
             Assert.Equal(ContainmentType.Contains, frustum.Contains(new BoundingBoxN<Float3>(new Float3(-1, -1, -6), new Float3(1, 1, -4))));
             Assert.True(frustum.Intersects(new BoundingSphere(new Float3(0, 0, -5), 1)));
         }
@@ -308,6 +316,22 @@ namespace GalmeRel.Tests
             Assert.Equal(ContainmentType.Intersects, frustum.Contains(across));
             Assert.True(frustum.Intersects(across));
             Assert.False(frustum.Intersects(new BoundingSphere(new Float3(0, 0, 5), 1)));
+            var behind = new BoundingBoxN<Float3>(new Float3(-1, -1, 4), new Float3(1, 1, 6));
+            Assert.Equal(ContainmentType.Disjoint, frustum.Contains(behind));
+            Assert.False(frustum.Intersects(behind));
+        }
+
+        [Fact]
+        public void EveryCornerOfTheBoxIsTested()
+        {
+            // Only corners 6 and 7, the low y and low z edge of the box, lie behind the tilted
+            // near plane y + z >= -1.
+            Plane right = new Plane(-1, 0, 0, 5), left = new Plane(1, 0, 0, 5), bottom = new Plane(0, 1, 0, 5),
+                top = new Plane(0, -1, 0, 5), far = new Plane(0, 0, 1, 5), near = new Plane(0, 1, 1, 1);
+            near.Normalize();
+            var frustum = new Frustum(ref right, ref left, ref bottom, ref top, ref far, ref near);
+
+            Assert.Equal(ContainmentType.Intersects, frustum.Contains(new BoundingBoxN<Float3>(new Float3(-1, -1, -1), new Float3(1, 1, 1))));
         }
 
         [Fact]
@@ -353,6 +377,10 @@ namespace GalmeRel.Tests
             // u weights the third vertex and v the second.
             Assert.Equal(0.3f, u, 5);
             Assert.Equal(0.2f, v, 5);
+            // A slanted direction 2.17 long hits the same point as its unit direction.
+            Assert.True(Intersect.Intersects(new Ray<Float3>(new Float3(0.1f, 0.3f, 1), new Float3(0.651f, 0, -2.17f)), new Float3(0, 0, 0), new Float3(1, 0, 0), new Float3(0, 1, 0), out distance, out u, out v));
+            Assert.Equal(0.3f, u, 4);
+            Assert.Equal(0.4f, v, 4);
         }
 
         [Theory]

@@ -50,7 +50,7 @@ namespace Priteza.Tests
         {
             var file = new PanoramaFile
             {
-                Name = "Bath", Description = "Blue bath", Company = "Co", Collection = "Spring", Keywords = "tiles",
+                Name = "Bath", Author = "Ann", PritezaVersion = "3.1", Description = "Blue bath", Company = "Co", Collection = "Spring", Keywords = "tiles",
                 RoomType = RoomTypes.Bathroom, RenderQuality = RenderQuality.High, RenderType = RenderEngineTypes.ThreeD,
                 ShowInfo = true, CreatedTime = new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc),
                 CompanyLogo = Image(Color.White, Color.Red)
@@ -100,8 +100,8 @@ namespace Priteza.Tests
                     {
                         Assert.Equal(new[] { "Day only", "With night" }, read.Variations.Select(v => v.Name));
                         Assert.Equal((2, file.Guid), (read.Version, read.Guid));
-                        Assert.Equal(("Bath", "Blue bath", "Co", "Spring", "tiles"),
-                            (read.Name, read.Description, read.Company, read.Collection, read.Keywords));
+                        Assert.Equal(("Bath", "Ann", "3.1", "Blue bath", "Co", "Spring", "tiles"),
+                            (read.Name, read.Author, read.PritezaVersion, read.Description, read.Company, read.Collection, read.Keywords));
                         Assert.Equal((RoomTypes.Bathroom, RenderQuality.High, RenderEngineTypes.ThreeD, true, file.CreatedTime),
                             (read.RoomType, read.RenderQuality, read.RenderType, read.ShowInfo, read.CreatedTime));
                         Assert.False(read.NightImagesAvailable(0));

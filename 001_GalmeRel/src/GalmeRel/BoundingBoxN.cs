@@ -162,14 +162,9 @@ namespace GalmeRel
         [Pure]
         static float intervalIntersectionSize(float mina, float maxa, float minb, float maxb)
         {
-            // Overlap length per axis; a nested interval yields the outer interval's end minus the
-            // inner start, not the inner length.
+            // Overlap length per axis: from the later start to the earlier end.
             if (intervalsDoOverlap(mina, maxa, minb, maxb, 0f))
-            {
-                if (mina < minb)
-                    return maxa - minb;
-                else return maxb - mina;
-            }
+                return Math.Min(maxa, maxb) - Math.Max(mina, minb);
             else return 0;
         }
 
@@ -243,7 +238,7 @@ namespace GalmeRel
 
             for (int i = 0; i < Minimum.Dimensions; i++)
             {
-                var sorted = sort(Minimum[i], Maximum[i], other.Minimum[i], other.Maximum[i]);
+                var sorted = new Range<float>(Math.Max(Minimum[i], other.Minimum[i]), Math.Min(Maximum[i], other.Maximum[i]));
 
                 // The later start is past the earlier end on this axis, so there is no shared
                 // region.

@@ -114,17 +114,17 @@ namespace GalmeRel {
 		/// </returns>
 		/// <param name="point">The point to test.</param>
 		public ContainmentType Contains (Float3 point) {
-			// Counts the planes whose positive side (or the plane itself) holds the point. Only a
-			// count of zero is reported as Disjoint, so a point outside a single plane still
-			// yields Intersects.
+			// Counts the planes whose positive side holds the point. A point behind any plane is
+			// Disjoint, and one lying on a plane yields Intersects.
 			int num = 0;
 			for (int index = 0; index < 6; ++index) {
-				if (this.m_planes [index].Distance (point) >= 0)
+				float distance = this.m_planes [index].Distance (point);
+				if (distance < 0)
+					return ContainmentType.Disjoint;
+				if (distance > 0)
 					++num;
 			}
 			switch (num) {
-			case 0:
-				return ContainmentType.Disjoint;
 			case 6:
 				return ContainmentType.Contains;
 			default:
@@ -165,39 +165,19 @@ namespace GalmeRel {
 		/// </returns>
 		/// <param name="bb">The BoundingBox to test.</param>
 		public ContainmentType Contains (BoundingBoxN<Float3> bb) {
-			// Only the first six corners are tested, one loop index per plane. The remaining
-			// corners of the box are never checked.
+			// Every corner of the box is tested.
 			int num = 0;
 			Float3[] corners = bb.GetCorners ();
-			var distances = new List<float[]> (corners.Length);
-			for (int index = 0; index < 6; ++index) {
+			for (int index = 0; index < corners.Length; ++index) {
 				float[] backDistances;
-				// IsPointInside stops at the first failing plane, so the distance entries after
-				// that plane stay 0. Those zeros pass the ">= 0" test in the Disjoint check below.
 				if (this.IsPointInside (corners [index], out backDistances)) {
 					++num;
 				}
-				distances.Add (backDistances);
 			}
-			switch (num) {
-			case 0:
-				// Reports Disjoint when some tested corner has every recorded distance negative.
-				foreach (float[] dist in distances) {
-					if (!(dist [0] >= 0) &&
-						!(dist [1] >= 0) &&
-						!(dist [2] >= 0) &&
-						!(dist [3] >= 0) &&
-						!(dist [4] >= 0) &&
-						!(dist [5] >= 0)) {
-						return ContainmentType.Disjoint;
-					}
-				}
-				return ContainmentType.Intersects;
-			case 6:
+			if (num == corners.Length)
 				return ContainmentType.Contains;
-			default:
-				return ContainmentType.Intersects;
-			}
+			// Reports Disjoint when every corner lies behind one and the same plane.
+			return this.AreBehindOnePlane (corners) ? ContainmentType.Disjoint : ContainmentType.Intersects;
 		}
 
 		/// <summary>
@@ -227,33 +207,36 @@ namespace GalmeRel {
 			// is inside.
 			bool flag = false;
 			Float3[] corners = bb.GetCorners ();
-			var distances = new List<float[]> (corners.Length);
 			float[] backDistances;
 			if (this.IsPointInside (bb.GetCenter (), out backDistances)) {
 				flag = true;
 			}
-			for (int index = 0; index < 6; ++index) {
+			for (int index = 0; index < corners.Length; ++index) {
 				float[] dist;
-				// Breaking on the first inside corner leaves the distance list incomplete, but
-				// that list is only read when no corner was inside.
 				if (this.IsPointInside (corners [index], out dist)) {
 					flag = true;
 					break;
 				}
-				distances.Add (dist);
 			}
-			if (!flag) {
-				flag = true;
-				foreach (float[] dist in distances) {
-					if (!(dist [0] >= 0) && !(dist [1] >= 0) && !(dist [2] >= 0) && !(dist [3] >= 0) &&
-						!(dist [4] >= 0)
-						&& !(dist [5] >= 0)) {
-						flag = false;
-						break;
-					}
-				}
-			}
+			// With no point inside, the box is out only when every corner lies behind one and the
+			// same plane.
+			if (!flag)
+				flag = !this.AreBehindOnePlane (corners);
 			return flag;
+		}
+
+		/// <summary>
+		/// Whether every one of the points lies behind one and the same plane.
+		/// </summary>
+		private bool AreBehindOnePlane (Float3[] points) {
+			foreach (Plane plane in this.m_planes) {
+				bool behind = true;
+				foreach (Float3 point in points)
+					behind &= plane.Distance (point) < 0;
+				if (behind)
+					return true;
+			}
+			return false;
 		}
 
 		/// <summary>
@@ -267,7 +250,7 @@ namespace GalmeRel {
 				var dist = this.m_planes [index].Distance (point);
 				distances [index] = dist;
 				// A point lying exactly on a plane counts as outside here, while Contains(Float3)
-				// counts it as inside.
+				// answers Intersects for it.
 				if (dist <= 0) {
 					return false;
 				}

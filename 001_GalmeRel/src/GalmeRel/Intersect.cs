@@ -160,11 +160,10 @@ namespace GalmeRel {
 		public static bool Intersects (Ray<Float3> ray, Float3 vertex1, Float3 vertex2, Float3 vertex3, out float distance, out float barycentricU,
 			out float barycentricV) {
 			// Plane first, then barycentric coordinates of the hit point. The distance is the one
-			// along the normalized direction, so the hit point is only correct for a unit-length
-			// ray direction.
+			// along the normalized direction, so the hit point is built with that direction.
 			var plane = new Plane (vertex1, vertex2, vertex3);
 			if (Intersects(ray, plane, out distance)) {
-				Float3 intPoint = ray.Origin + ray.Direction*distance;
+				Float3 intPoint = ray.Origin + ray.Direction.Normalize()*distance;
 				Float3 v0 = vertex3 - vertex1;
 				Float3 v1 = vertex2 - vertex1;
 				Float3 v2 = intPoint - vertex1;

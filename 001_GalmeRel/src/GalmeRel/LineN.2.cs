@@ -75,10 +75,12 @@ namespace GalmeRel {
 
 		[Pure]
 		public float TForPoint(T point, float epsilon) {
-			if (MathF.EpsilonEquals(Direction[0], 1f, epsilon)) {
-				return (-Start [1])/Direction [1];
+			// Solves CalculatePoint(t) = point on the first coordinate whose direction is not near zero.
+			int i = 0;
+			while (MathF.EpsilonEquals(Direction[i], 0f, epsilon)) {
+				i++;
 			}
-			return (0 - Start [0])/Direction [0];
+			return (point [i] - Start [i])/Direction [i];
 		}
 	}
 }

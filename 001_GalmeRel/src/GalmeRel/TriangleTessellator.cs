@@ -353,7 +353,7 @@ namespace GalmeRel
                         break;
 
                     if (ea.HasValue)
-                        em01 = LongestTriangleEdgeMedium(ea.Value, j + 1 >= lsa.Length && i + 1 >= lsb.Length);
+                        em01 = LongestTriangleEdgeMedium(ea.Value, j >= lsa.Length && i + 1 >= lsb.Length);
                     TessellatePrimitive(lsa[j - 1], lsb[i], lsb[i - 1], em01, ref data);
                 }
                 var v2 = vertices[lsb[i - 1]];
@@ -366,7 +366,7 @@ namespace GalmeRel
                         break;
 
                     if (ea.HasValue)
-                        em01 = LongestTriangleEdgeMedium(ea.Value, i >= j, j + 1 >= lsa.Length && i + 1 >= lsb.Length);
+                        em01 = LongestTriangleEdgeMedium(ea.Value, i >= j, j + 1 >= lsa.Length && i >= lsb.Length);
                     TessellatePrimitive(lsa[j], lsb[i - 1], lsa[j - 1], em01, ref data);
                 }
 

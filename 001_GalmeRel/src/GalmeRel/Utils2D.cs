@@ -94,9 +94,9 @@ namespace GalmeRel
             while (i <= 360 && !exit)
             {
                 fAngleDeg += fStepDeg;
-                // The last step is clamped so the chain ends exactly at fEndDeg. This can give a
-                // short final segment.
-                if (fAngleDeg > fEndDeg)
+                // The last step is clamped so the chain ends exactly at fEndDeg, once. This can give
+                // a short final segment.
+                if (fAngleDeg >= fEndDeg)
                 {
                     fAngleDeg = fEndDeg;
                     exit = true;

@@ -30,7 +30,7 @@ namespace GalmeRel.Shapes2 {
 		public string MakeEntitiesConstructionCode() {
 			// Round-trip format "r" keeps every bit of the float, so the generated code recreates
 			// the exact tolerance that failed.
-			return string.Format("var epsilon = {0}; {1}", Epsilon.ToString("r"), MakeEntitiesConstructionCodeImpl());
+			return string.Format("var epsilon = {0}f; {1}", Epsilon.ToString("r", System.Globalization.CultureInfo.InvariantCulture), MakeEntitiesConstructionCodeImpl());
 		}
 	}
 }

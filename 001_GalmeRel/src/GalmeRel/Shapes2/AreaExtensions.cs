@@ -304,7 +304,7 @@ namespace GalmeRel.Shapes2 {
             public IBezier<Float2> GetBezier() {
                 // EndT is rescaled into the tail left after cutting at StartT. For example, StartT
                 // 0.2 and EndT 0.6 give t2 = 0.5, since 0.2 + 0.5 * (1 - 0.2) = 0.6.
-                var t2 = MathF.Lerp(StartT, 1, EndT);
+                var t2 = (EndT - StartT) / (1 - StartT);
                 var r2 = OwnerBezier.Subdivide(StartT, 0).Item2;
                 r2 = r2.Subdivide(t2, 0).Item1;
 

@@ -63,9 +63,7 @@ namespace GalmeRel.Shapes2
 				return true;
 			}
 
-			// The sampling step is 1/epsilon, so with epsilon below 1 the step exceeds 1 and the
-			// loop tests only t = 0.
-			var step = 1f/epsilon;
+			var step = epsilon;
 			var t1 = 0f;
 			var lastT1 = 0f;
 			var t2 = 0f;

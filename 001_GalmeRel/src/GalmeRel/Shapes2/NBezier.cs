@@ -71,7 +71,7 @@ namespace GalmeRel.Shapes2
 
 		/// <summary>
 		/// Sums chord lengths of a polyline through points at steps of precision; the loop limit of
-		/// 1 + precision lets the last sample reach about t = 1 despite float error.
+		/// 1 + precision lets the last sample reach t = 1 despite float error, and no sample goes past it.
 		/// </summary>
 		public static float CalculateLength(IList<TVector> points, float precision, float parallel)
 		{
@@ -79,7 +79,7 @@ namespace GalmeRel.Shapes2
 			var previousPoint = CalculatePoint(points, 0f, parallel);
 			for (float step = precision; step < 1d + precision; step += precision)
 			{
-				var point = CalculatePoint(points, step, parallel);
+				var point = CalculatePoint(points, Math.Min(step, 1f), parallel);
 				length += point.Subtract(previousPoint).Length();
 
 				previousPoint = point;

@@ -171,9 +171,9 @@ namespace GalmeRel.Shapes2
             // and NaN < PI/2 is false, so such input returns true.
             var angle = Math.Acos(vector.Dot(other));
 
-            // An angle under 90 degrees returns false and 90 degrees or more returns true. So the
-            // result is true when the vectors point away from each other.
-            if (angle < Math.PI / 2)
+            // An angle under 90 degrees returns true and 90 degrees or more returns false. So the
+            // result is true when the vectors point the same way.
+            if (angle >= Math.PI / 2)
             {
                 return false;
             }

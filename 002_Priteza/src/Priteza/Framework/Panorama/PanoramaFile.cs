@@ -516,6 +516,8 @@ namespace Priteza.Framework.Panorama
             {
                 Name = fileDescriptor.PanoramaName,
                 Version = fileDescriptor.PanoramaVersion,
+                PritezaVersion = fileDescriptor.PritezaVersion,
+                Author = fileDescriptor.PanoramaAuthor,
                 Description = fileDescriptor.PanoramaDescription,
                 Collection = fileDescriptor.Collection,
                 Company = fileDescriptor.Company,
