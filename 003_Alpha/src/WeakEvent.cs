@@ -172,9 +172,13 @@ namespace Alpha
             public void Dispose()
             {
                 _eventBase._records.Remove(_recordReference);
-                // Target is read after removal; if the record was collected this throws a null
-                // reference.
-                _recordReference.Target.Handle.Detach(_recordReference.Target);
+                // The record is gone once it was unsubscribed and collected; then there is nothing
+                // left to detach.
+                var record = _recordReference.Target;
+                if (record != null)
+                {
+                    record.Handle.Detach(record);
+                }
             }
         }
 

@@ -61,6 +61,23 @@ namespace Alpha.Tests
         }
 
         [Fact]
+        public void DisposingAnEndedSubscriptionIsQuiet()
+        {
+            // Once unsubscribed, nothing holds the record, so it can be collected before the
+            // subscription is disposed.
+            var weakEvent = new WeakEvent<Listener>();
+            var handle = new WeakEventHandle();
+            var subscription = weakEvent.Subscribe(handle, new Listener());
+            handle.UnsubscribeAll();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+
+            subscription.Dispose();
+            subscription.Dispose();
+            Assert.Equal(0, weakEvent.GetSubscribersCount());
+        }
+
+        [Fact]
         public void UnsubscribeAllLeavesEveryEventOfTheHandle()
         {
             var first = new WeakEvent<Listener>();

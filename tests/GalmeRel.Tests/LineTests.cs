@@ -84,8 +84,8 @@ namespace GalmeRel.Tests
 
             Assert.Equal(2f, line.GetSlope(), 5);
             Assert.Equal(1f, line.GetYIntercept(), 5);
-            Assert.Equal(LineExtensions.LineSide.Up, axis.GetLineSide(new Float2(2, -1)));
-            Assert.Equal(LineExtensions.LineSide.Down, axis.GetLineSide(new Float2(2, 1)));
+            Assert.Equal(LineExtensions.LineSide.Up, axis.GetLineSide(new Float2(2, 1)));
+            Assert.Equal(LineExtensions.LineSide.Down, axis.GetLineSide(new Float2(2, -1)));
             Assert.Equal(LineExtensions.LineSide.OnTheLine, axis.GetLineSide(new Float2(-3, 0)));
             Assert.Equal(4f, axis.DistanceTo(new Float2(3, 4)), 5);
             Assert.Equal(new Float2(3, 0), axis.GetNearestPoint(new Float2(3, 4)));
@@ -122,6 +122,10 @@ namespace GalmeRel.Tests
             Assert.True(line.IsSameAs(LineN.FromPoints(new Float2(-3, -3), new Float2(-5, -5)), 1e-5f));
             Assert.False(line.IsSameAs(LineN.FromPoints(new Float2(1, 2), new Float2(2, 3)), 1e-5f));
             Assert.Equal(new Float2(0, 0), line.Normalize().Start);
+            // Vertical lines have no point where x is zero.
+            var vertical = LineN.FromPoints(new Float2(5, 0), new Float2(5, 1));
+            Assert.True(vertical.IsSameAs(LineN.FromPoints(new Float2(5, 7), new Float2(5, 3)), 1e-5f));
+            Assert.False(vertical.IsSameAs(LineN.FromPoints(new Float2(6, 0), new Float2(6, 1)), 1e-5f));
         }
 
         [Fact]
@@ -177,9 +181,12 @@ namespace GalmeRel.Tests
         public void BisectionFindsTheArgumentOfATarget()
         {
             // Doubling from 1 brackets the answer between 2 and 4; the ranged search then samples
-            // at random and may stop early, so only the bracket is certain.
-            Assert.InRange(BisectionHelper.Bisection(x => x * x, 9, 0.001f), 2f, 4f);
+            // at random.
+            Assert.InRange(BisectionHelper.Bisection(x => x * x, 9, 0.001f), 2.9999f, 3.0001f);
             Assert.Equal(1f, BisectionHelper.Bisection(x => x * x, 1, 0.001f));
+            // Samples on the flat part give equal images far from the target; the search goes on.
+            for (var i = 0; i < 20; i++)
+                Assert.InRange(BisectionHelper.Bisection(x => Math.Max(x, 5), 7, 0.001f, 0, 10, BisectionHelper.BisectionConstraint.DontCare), 6.9995f, 7.0005f);
         }
     }
 

@@ -279,5 +279,23 @@ namespace GalmeRel.Tests
             Assert.Equal(3f, area, 4);
             Assert.Equal(indexes.Length / 3, edges.Length);
         }
+
+        [Fact]
+        public void ShortSideAtTheLimitLetsOneChainRunOut()
+        {
+            // The short side is just under the limit with its slack, so the chain towards b runs
+            // out while the next point of the chain towards a is still too far from b.
+            int[] indexes;
+            Float3[] vertexes, normals;
+            Float2[] texCoords;
+            TriangularMeshEdgeKind[] edges;
+            var corners = new[] { new Float3(2.749395f, 0.9877103f, 0), new Float3(2.3966508f, 0, 0), new Float3(0, 0, 0) };
+            TriangleTessellator.Tessellate(1, new[] { 0, 1, 2 }, corners, null, null, null, out indexes, out vertexes, out normals, out texCoords, out edges);
+
+            var area = 0f;
+            for (var i = 0; i < indexes.Length; i += 3)
+                area += Float3.Cross(vertexes[indexes[i + 1]] - vertexes[indexes[i]], vertexes[indexes[i + 2]] - vertexes[indexes[i]]).Z / 2;
+            Assert.Equal(Float3.Cross(corners[1] - corners[0], corners[2] - corners[0]).Z / 2, area, 4);
+        }
     }
 }

@@ -117,6 +117,12 @@ namespace GalmeRel.Tests
 
             Assert.Equal(new Float3(1, 2, 3), moved.Minimum);
             Assert.Equal(new Float3(2, 3, 4), moved.Maximum);
+
+            // Turned 45 degrees about z, the box encloses every turned corner.
+            var c = (float)Math.Sqrt(0.5);
+            var turned = UnitCube.Transform(new Float4x4 { M11 = c, M12 = c, M21 = -c, M22 = c, M33 = 1, M44 = 1 });
+            Near(new Float3(-c, 0, 0), turned.Minimum);
+            Near(new Float3(c, 2 * c, 1), turned.Maximum);
         }
     }
 

@@ -250,6 +250,7 @@ namespace Priteza.Tests
                 Assert.Equal(Bytes(night.Back), Bytes(read.Variations[0].GetNightImages().Back));
             }
             file.ClearFile();
+            Assert.Equal((0, 0), (file.TileInfos.Count, file.SaniInfos.Count));
             using (var read = Read(Save(file)))
             {
                 Assert.Equal(("", 0, 0, 0), (read.Name, read.Variations.Count, read.TileInfos.Count, read.SaniInfos.Count));

@@ -70,7 +70,7 @@ namespace GalmeRel
             var rand = new Random();
 
             float argument;
-            float lastImage = f(start);
+            float lastArgument = start;
 
             int i = 0;
 
@@ -82,12 +82,12 @@ namespace GalmeRel
 
                 var image = f(argument);
 
-                // Stops once two samples in a row give nearly the same image, even if it is far
-                // from the target.
-                if (Math.Abs(image - lastImage) < epsilon)
+                // Stops once two samples in a row fall on the same argument: the range has shrunk
+                // to a point and can come no closer to the target.
+                if (argument == lastArgument)
                     return argument;
 
-                lastImage = image;
+                lastArgument = argument;
 
                 var diff = image - target;
 

@@ -54,12 +54,13 @@ namespace GalmeRel
 
         public static BoundingBoxN<Float3> Transform(this BoundingBoxN<Float3> boundingBox, Float4x4 transform)
         {
-            // Only the two corners are transformed, so a rotation can give a box that does not
-            // enclose the transformed box; the constructor re-sorts the components.
-            var min = Float3.TransformCoordinate(boundingBox.Minimum, transform);
-            var max = Float3.TransformCoordinate(boundingBox.Maximum, transform);
+            // All eight corners are transformed, so under a rotation the result still encloses the
+            // transformed box.
+            var corners = boundingBox.GetCorners();
+            for (int i = 0; i < corners.Length; i++)
+                corners[i] = Float3.TransformCoordinate(corners[i], transform);
 
-            return new BoundingBoxN<Float3>(min, max);
+            return BoundingBoxN.FromPoints(corners);
         }
     }
 }

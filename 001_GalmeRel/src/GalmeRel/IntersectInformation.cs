@@ -24,12 +24,12 @@ namespace GalmeRel
         }
 
         /// <summary>
-        /// The hash sums the exact bit hashes, but equality allows a 1e-5 tolerance. Values that
-        /// are equal can hash differently, so hashed collections may keep both.
+        /// Equality allows a 1e-5 tolerance on U, V and Distance, so only the exact index is
+        /// hashed; values that are equal always hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            return PrimitiveIndex.GetHashCode() + U.GetHashCode() + V.GetHashCode() + Distance.GetHashCode();
+            return PrimitiveIndex.GetHashCode();
         }
 
         public override bool Equals(object value)

@@ -149,7 +149,7 @@ namespace GalmeRel {
 			var endPoint = line.SecondPoint;
 			// Two-dimensional cross product of the line direction with the vector to the point. An
 			// exact zero is required for OnTheLine, with no tolerance.
-			var d = (point.X - startPoint.X)*(endPoint.Y - startPoint.Y) - (point.Y - startPoint.Y)*(endPoint.X - startPoint.X);
+			var d = (endPoint.X - startPoint.X)*(point.Y - startPoint.Y) - (endPoint.Y - startPoint.Y)*(point.X - startPoint.X);
 			if (d < 0f) {
 				return LineSide.Down;
 			}

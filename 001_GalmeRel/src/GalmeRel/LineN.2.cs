@@ -53,10 +53,10 @@ namespace GalmeRel {
 		[Pure]
 		public bool IsSameAs(LineN<T> other, float epsilon) {
 			if (!IsParallelTo(other, epsilon)) return false;
-			// Both lines are moved to their point where coordinate 0 is zero, so the same line has
-			// the same start. Lines whose direction[0] is zero divide by zero here.
-			var start = this.Normalize (epsilon).Start;
-			return start.EpsilonEquals(other.Normalize(epsilon).Start, epsilon);
+			// The point of this line that matches the other line's start on the first coordinate
+			// the direction moves along is that start itself only when the lines are the same.
+			var start = this.CalculatePoint (this.TForPoint (other.Start, epsilon));
+			return start.EpsilonEquals(other.Start, epsilon);
 		}
 
 		[Pure]

@@ -17,9 +17,8 @@ namespace GalmeRel {
 			if (MathF.EpsilonEquals(angle, -(float) Math.PI/2f, ParallelLinesTestEpsilon)) {
 				unitary = new Float2(0f, -1f);
 			}
-			// -pi maps to +X here, not -X, unlike the +pi case.
 			if (MathF.EpsilonEquals(angle,-(float) Math.PI, ParallelLinesTestEpsilon)) {
-				unitary = new Float2(1f, 0f);
+				unitary = new Float2(-1f, 0f);
 			}
 			if (MathF.EpsilonEquals(angle, (float) Math.PI, ParallelLinesTestEpsilon)) {
 				unitary = new Float2(-1f, 0f);

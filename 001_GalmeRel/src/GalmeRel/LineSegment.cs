@@ -30,9 +30,11 @@ namespace GalmeRel {
 
 		public Float2 GetNearestPointOnLineSegment(Float2 point) {
 			var start = End - Start;
-			// The projection fraction is clamped to [0,1]. A zero-length segment divides by zero
-			// here, unlike SquaredDistanceTo.
-			var part = Float2.Dot(point - Start, start) / Start.DistanceToSquared (End);
+			// The projection fraction is clamped to [0,1]. A zero-length segment gives its single
+			// point, as in SquaredDistanceTo.
+			var l2 = Start.DistanceToSquared (End);
+			if ( l2 == 0 ) return Start;
+			var part = Float2.Dot(point - Start, start) / l2;
 			part = MathF.Saturate(part);
 			return Start + (part*start);
 		}

@@ -371,12 +371,13 @@ namespace GalmeRel
                 }
 
                 // If neither chain could advance, the closing edge between the two next points is
-                // too long.
+                // too long, or one chain has run out.
                 if (oi == i && oj == j)
                 {
                     // This checks against the limit without slack, so a gap just shorter than it
-                    // gets a quad of four triangles around a new midpoint.
-                    bool length = Float3.DistanceSquared(vertices[lsb[i]], vertices[lsa[j]]) < data.MaxLengthSqr;
+                    // gets a quad of four triangles around a new midpoint. With one chain run out,
+                    // the rest goes to TessellateTriangle below.
+                    bool length = i < lsb.Length && j < lsa.Length && Float3.DistanceSquared(vertices[lsb[i]], vertices[lsa[j]]) < data.MaxLengthSqr;
                     if (length)
                     {
                         var mId = LongestTriangleEdgeMedium(lsb[i], lsa[j - 1], ref data);

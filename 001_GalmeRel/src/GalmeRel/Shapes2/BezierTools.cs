@@ -76,7 +76,7 @@ namespace GalmeRel.Shapes2
 					var point2 = bezier1.CalculatePoint(t1);
 					if (point2.EpsilonEquals(bezier2.CalculatePoint(lastT2), epsilon))
 						t2 = lastT2;
-					else if (bezier1.CalculatePoint(lastT2).EpsilonEquals(bezier2.CalculatePoint(t2), epsilon))
+					else if (bezier1.CalculatePoint(lastT1).EpsilonEquals(bezier2.CalculatePoint(t2), epsilon))
 						t1 = lastT1;
 					else
 						return false;

@@ -109,12 +109,15 @@ namespace VeltaZa.Math {
 
         public ContainmentType Contains(Float3 point) {
             int i = 0;
-            // Counts planes the point is on or in front of. None gives Disjoint, all six gives
-            // Contains, anything between gives Intersects.
-            foreach (Plane p in m_planes) if (p.Distance(point) >= 0) i++;
+            // Counts planes the point is in front of. Behind any plane gives Disjoint, in front of
+            // all six gives Contains, and lying on a plane gives Intersects.
+            foreach (Plane p in m_planes) {
+                float dist = p.Distance(point);
+                if (dist < 0) return ContainmentType.Disjoint;
+                if (dist > 0) i++;
+            }
 
             switch (i) {
-                case 0: return ContainmentType.Disjoint;
                 case MAX_PLANES: return ContainmentType.Contains;
                 default: return ContainmentType.Intersects;
             }
@@ -138,29 +141,15 @@ namespace VeltaZa.Math {
         public ContainmentType Contains(BoundingBox bb) {
             int i = 0; float[] distances;
             Float3[] points = bb.GetCorners();
-            System.Collections.Generic.List<float[]> dists =
-                                              new System.Collections.Generic.List<float[]>(points.Length);
 
-            for (int p = 0; p < MAX_PLANES; p++) {
+            for (int p = 0; p < points.Length; p++) {
                 if (IsPointInside(points[p], out distances)) 
                     i++;
-                dists.Add(distances);
             }
 
-            switch (i) {
-                case 0:
-                    // Reached only when no corner tested was inside. The result is Disjoint if
-                    // some recorded corner is behind every plane it was checked against, otherwise
-                    // Intersects.
-                    foreach (float[] dist in dists) {
-                        if (!(dist[0] >= 0 || dist[1] >= 0 || dist[2] >= 0 ||
-                              dist[3] >= 0 || dist[4] >= 0 || dist[5] >= 0))
-                            return ContainmentType.Disjoint;
-                    }
-                    return ContainmentType.Intersects;
-                case MAX_PLANES: return ContainmentType.Contains;
-                default: return ContainmentType.Intersects;
-            }
+            if (i == points.Length) return ContainmentType.Contains;
+            // Disjoint when every corner lies behind one and the same plane.
+            return AreBehindOnePlane(points) ? ContainmentType.Disjoint : ContainmentType.Intersects;
         }
 
         /// <summary>
@@ -185,35 +174,33 @@ namespace VeltaZa.Math {
         public bool Intersects(BoundingBox bb) {
             bool isInside = false; float[] distances;
             Float3[] points = bb.GetCorners();
-            System.Collections.Generic.List<float[]> dists =
-                                              new System.Collections.Generic.List<float[]>(points.Length);
 
             //check first the center
             if (IsPointInside(bb.GetCenter(), out distances)) isInside = true;
             //then check the corners of the BB one by one
-            for (int p = 0; p < MAX_PLANES; p++) {
-                // As soon as one corner is inside, the box overlaps, so the other corners are not
-                // recorded.
+            for (int p = 0; p < points.Length; p++) {
+                // As soon as one corner is inside, the box overlaps.
                 if (IsPointInside(points[p], out distances)) {
                     isInside = true; break;
                 }
-                dists.Add(distances);
             }
 
-            // No tested point was inside. The box still counts as overlapping unless some recorded
-            // corner is behind every plane checked for it.
-            if (!isInside) {
-                isInside = true; //set it back to true for next loop and return value
-                //only if did not find any point inside build the shadding box
-                //and check if this shaded box is inside
-                foreach (float[] dist in dists) {
-                    if (!(dist[0] >= 0 || dist[1] >= 0 || dist[2] >= 0 ||
-                          dist[3] >= 0 || dist[4] >= 0 || dist[5] >= 0)) {
-                        isInside = false; break;
-                    }
-                }
-            }
+            // No tested point was inside. The box still counts as overlapping unless every corner
+            // lies behind one and the same plane.
+            if (!isInside) isInside = !AreBehindOnePlane(points);
             return isInside;
+        }
+
+        /// <summary>
+        /// Whether every one of the points lies behind one and the same plane.
+        /// </summary>
+        private bool AreBehindOnePlane(Float3[] points) {
+            foreach (Plane p in m_planes) {
+                bool behind = true;
+                foreach (Float3 point in points) behind &= p.Distance(point) < 0;
+                if (behind) return true;
+            }
+            return false;
         }
 
         /// <summary>
@@ -224,7 +211,7 @@ namespace VeltaZa.Math {
         /// <returns>True if it's inside</returns>
         public bool IsPointInside(Float3 point, out float[] distances) {
             // Checking stops at the first plane with distance zero or below. Entries after it stay
-            // 0, and callers read all six.
+            // 0.
             distances = new float[MAX_PLANES];
             // A point lying exactly on a plane counts as outside here.
             if ((distances[0] = m_planes[0].Distance(point)) <= 0) return false;

@@ -53,9 +53,6 @@ namespace WPFControls.PanoramaViewer
 			InitializeResources();
 			InitializeComponent();
 
-			// Runs every rendered frame for the life of the control. It drives auto-rotation.
-			CompositionTarget.Rendering += OnCompositionTarget_Rendering;
-
 			AutoRotateDelay = Duration.Forever;
 		}
 
@@ -386,9 +383,11 @@ namespace WPFControls.PanoramaViewer
 				night_material4.Brush = MakeBrush(WpfImageUtils.LoadFromStream(nightImageSet.Top.AsIoStream));
 				night_material5.Brush = MakeBrush(WpfImageUtils.LoadFromStream(nightImageSet.Bottom.AsIoStream));
 
-				// this re-applies the day/night blending to the new brushes
-				sliderDayNight.Value = sliderDayNight.Value + 0.1;
-				sliderDayNight.Value = sliderDayNight.Value - 0.1;
+				// this re-applies the day/night blending to the new brushes, stepping away from
+				// the value on the side the slider allows and back
+				var value = sliderDayNight.Value;
+				sliderDayNight.Value = value < sliderDayNight.Maximum ? value + 0.1 : value - 0.1;
+				sliderDayNight.Value = value;
 				imageDayNight.Visibility = Visibility.Visible;
 			}
 			else
@@ -500,7 +499,17 @@ namespace WPFControls.PanoramaViewer
 
 		private void OnCubicPanoramaViewer_Loaded(object sender, RoutedEventArgs e)
 		{
+			// Runs every rendered frame while the control is loaded. It drives auto-rotation; the
+			// stopwatch times the first frame.
+			_stopWatch = Stopwatch.StartNew();
+			CompositionTarget.Rendering += OnCompositionTarget_Rendering;
 			StartIdleTimer();
+		}
+
+		private void OnCubicPanoramaViewer_Unloaded(object sender, RoutedEventArgs e)
+		{
+			// The static rendering event would otherwise keep the control alive and running.
+			CompositionTarget.Rendering -= OnCompositionTarget_Rendering;
 		}
 
 		public void AutoRotateUntilUserInput(bool value)

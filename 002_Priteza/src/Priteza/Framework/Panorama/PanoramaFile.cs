@@ -376,9 +376,15 @@ namespace Priteza.Framework.Panorama
 
         public void ClearFile()
         {
-            // Variations are cleared without being disposed, and the tile and sani object lists
-            // are left as they are while their descriptors are cleared.
+            // Variations are disposed and cleared, and the tile and sani object lists are cleared
+            // with their descriptors.
+            foreach (var panoramaVariation in m_PanoramaVariations)
+            {
+                panoramaVariation.Dispose();
+            }
             m_PanoramaVariations.Clear();
+            m_TileInfos.Clear();
+            m_SaniInfos.Clear();
             m_FileDescriptor.PanoramaName = "";
             m_FileDescriptor.PanoramaDescription = "";
             m_FileDescriptor.PanoramaVariationsList.Clear();
@@ -611,9 +617,9 @@ namespace Priteza.Framework.Panorama
             if (fileDescriptor.PanoramaVersion >= 2)
             {
                 var mainPreview = ReadToReadOnlyStream(input, fileDescriptor.MainPreviewLength, filename);
-                format.MainPreview = mainPreview.Clone();
+                format.MainPreview = mainPreview;
                 var logopreview = ReadToReadOnlyStream(input, fileDescriptor.CompanyLogoLength, filename);
-                format.CompanyLogo = logopreview.Clone();
+                format.CompanyLogo = logopreview;
             }
             return format;
         }
@@ -627,8 +633,8 @@ namespace Priteza.Framework.Panorama
             Version = 2;
             m_FileDescriptor.MainPreviewLength = MainPreview != null ?
                 (int) MainPreview.AsIoStream.Length : 0;
-            m_FileDescriptor.CompanyLogoLength = CompanyLogo != null ?
-                (int)CompanyLogo.AsIoStream.Length : 0;
+            m_FileDescriptor.CompanyLogoLength = m_CompanyLogo != null ?
+                (int)m_CompanyLogo.AsIoStream.Length : 0;
 
             // Panorama previews are generated before the descriptor is serialized, so their
             // lengths can be included in it and readers see the 1 + 7k layout.
@@ -681,10 +687,10 @@ namespace Priteza.Framework.Panorama
                 MainPreview.AsIoStream.Position = 0;
             }
 
-            if (CompanyLogo != null)
+            if (m_CompanyLogo != null)
             {
-                CompanyLogo.AsIoStream.CopyTo(output);
-                CompanyLogo.AsIoStream.Position = 0;
+                m_CompanyLogo.AsIoStream.CopyTo(output);
+                m_CompanyLogo.AsIoStream.Position = 0;
             }
         }
         public void Dispose()

@@ -704,13 +704,14 @@ namespace Priteza.PritezaViewer.Layout.Scene3D
             // read by OnUpdateControls for the first start rule.
             Viewer.Instance.UIManager.IsAdvancedModeAvailable = VeltaZa.Rendering.AdvancedGeneration.CheckAvailabilityRecomended();
 		    Viewer.Instance.UIManager.MainWindow.Activated += this.OnMainWindowIsActiveChanged;
+		    Viewer.Instance.UIManager.MainWindow.Deactivated += this.OnMainWindowIsActiveChanged;
 
 		}
 
 		private void OnMainWindowIsActiveChanged(object sender, EventArgs e)
 		{
-			// When the main window is activated while this layout is active, a running tour is
-			// stopped and the 3D control is enabled according to the window state.
+			// When the main window is activated or deactivated while this layout is active, a running
+			// tour is stopped and the 3D control is enabled according to the window state.
 			if (this.IsActive)
 			{
 				this.m_viewpointManager.StopAnimation(false);
@@ -732,6 +733,9 @@ namespace Priteza.PritezaViewer.Layout.Scene3D
 
 			if (this.m_wfControl3D != null)
 				this.m_wfControl3D.Dispose();
+
+			Viewer.Instance.UIManager.MainWindow.Activated -= this.OnMainWindowIsActiveChanged;
+			Viewer.Instance.UIManager.MainWindow.Deactivated -= this.OnMainWindowIsActiveChanged;
 		}
 
 		#endregion Private Members
