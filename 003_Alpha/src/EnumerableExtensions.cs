@@ -9,8 +9,7 @@ namespace Alpha {
         public struct Indexed<T> {
             public readonly int Index;
             /// <summary>
-            /// Only a default-constructed Indexed has this flag true, because the constructor
-            /// always sets it to false.
+            /// Always false: the constructor sets it to false, and so does default(Indexed).
             /// </summary>
             public readonly bool IsDefault;
             public readonly T Item;
@@ -327,15 +326,15 @@ namespace Alpha {
         /// two cases cannot be told apart.
         /// </summary>
         public static T SingleOrDefault2<T>( this IEnumerable<T> items, Predicate<T> predicate ) {
-            var flag = false;
+            var found = false;
             var value = default( T );
             foreach( var item in items ) {
                 if( !predicate( item ) )
                     continue;
-                if( flag )
+                if( found )
                     return default( T );
                 value = item;
-                flag = true;
+                found = true;
             }
             return value;
         }

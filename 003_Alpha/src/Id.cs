@@ -11,8 +11,7 @@ namespace Alpha
         {
             // Atomic increment keeps ids unique across threads; the counter is static per closed
             // type T, so each T starts at 1.
-            var id = Interlocked.Increment(ref nextId);
-            Value = id;
+            Value = Interlocked.Increment(ref nextId);
         }
 
         public long Value { get; private set; }

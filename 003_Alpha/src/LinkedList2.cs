@@ -79,8 +79,7 @@ namespace Alpha
 
         public ILinkedListNode<T> InsertHead(T item)
         {
-            var node = (LinkedListNode2<T>) Insert(_head, item);
-            return node;
+            return Insert(_head, item);
         }
 
         public IEnumerator<T> GetEnumerator()
@@ -145,11 +144,11 @@ namespace Alpha
             var innerAfter = (LinkedListNode2<T>) after;
             var newNode = new LinkedListNode2<T>
             {
-                Previous = (LinkedListNode2<T>) after,
+                Previous = innerAfter,
                 Item = item,
             };
 
-            newNode.Next = (LinkedListNode2<T>) after.Next;
+            newNode.Next = innerAfter.Next;
             innerAfter.Next = newNode;
             if (newNode.Next != null)
             {

@@ -101,23 +101,23 @@ namespace Alpha
         {
             // Raised listeners run before any subscriber is invoked.
             OnRaised();
-            foreach (var riw in _records.Nodes)
+            foreach (var recordNode in _records.Nodes)
             {
-                var r = riw.Item.Target;
-                if (r == null)
+                var record = recordNode.Item.Target;
+                if (record == null)
                 {
-                    _records.Remove(riw);
+                    _records.Remove(recordNode);
                     continue;
                 }
 
                 // Raising into a disposed handle throws; owners must unsubscribe before disposing
                 // their handle.
-                if (r.Handle.IsDisposed)
+                if (record.Handle.IsDisposed)
                 {
                     throw new InvalidOperationException();
                 }
 
-                invoke(r.Subscriber);
+                invoke(record.Subscriber);
             }
         }
 
@@ -186,9 +186,9 @@ namespace Alpha
         {
             // Detach inside the loop is tolerated because the list still follows the removed
             // node's Next.
-            foreach (var disposeItem in handle.GetAttached())
+            foreach (var item in handle.GetAttached())
             {
-                var attached = (IAttachedToHandle) disposeItem;
+                var attached = (IAttachedToHandle) item;
                 if (Object.ReferenceEquals(attached.Event, this))
                 {
                     // First throws if no record matches, so every attached record of this event
@@ -214,7 +214,7 @@ namespace Alpha
         /// <summary>
         /// Holds records strongly, keeping them alive as long as the handle lives.
         /// </summary>
-        readonly LinkedList2<object> _attachedHandles = new LinkedList2<object>();
+        readonly LinkedList2<object> _attached = new LinkedList2<object>();
 
         public bool IsDisposed { get; private set; }
 
@@ -225,17 +225,17 @@ namespace Alpha
         
         public IEnumerable<object> GetAttached()
         {
-            return _attachedHandles;
+            return _attached;
         }
 
         public void Attach(object item)
         {
-            _attachedHandles.AddTail(item);
+            _attached.AddTail(item);
         }
 
         public void Detach(object item)
         {
-            _attachedHandles.Remove(item);
+            _attached.Remove(item);
         }
 
         public void Dispose()
