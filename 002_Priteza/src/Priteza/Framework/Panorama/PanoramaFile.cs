@@ -44,19 +44,19 @@ namespace Priteza.Framework.Panorama
             // Layout of the binary blob: int32 vertex-triple count, the shorts, int32 index-triple
             // count, the ushorts, all in machine byte order. Lengths not divisible by 3 lose their
             // trailing elements in the counts but are still written in full.
-            var size = Indices.Length / 3;
-            var count = BitConverter.GetBytes(size);
-            var vertSize = Vertices.Length / 3;
-            var vertCount = BitConverter.GetBytes(vertSize);
+            var indexTripleCount = Indices.Length / 3;
+            var indexCountBytes = BitConverter.GetBytes(indexTripleCount);
+            var vertexTripleCount = Vertices.Length / 3;
+            var vertexCountBytes = BitConverter.GetBytes(vertexTripleCount);
             var ms = new MemoryStream();
-            ms.Write(vertCount, 0, vertCount.Length);
+            ms.Write(vertexCountBytes, 0, vertexCountBytes.Length);
             for (var i = 0; i < Vertices.Length; i++)
             {
                 var vertex = Vertices[i];
                 var bytes = BitConverter.GetBytes(vertex);
                 ms.Write(bytes, 0, bytes.Length);
             }
-            ms.Write(count, 0, count.Length);
+            ms.Write(indexCountBytes, 0, indexCountBytes.Length);
             for (var i = 0; i < Indices.Length; i++)
             {
                 var index = Indices[i];
@@ -67,13 +67,13 @@ namespace Priteza.Framework.Panorama
             ms.Dispose();
             // Geometry travels as one Base64 string in the Location element so the XML stays
             // text-only.
-            var indicesStr = Convert.ToBase64String(buffer);
+            var location = Convert.ToBase64String(buffer);
 
             info.AddStringAttribute(HOTSPOT_TYPE, Type.ToString());
             info.AddStringAttribute(HOTSPOT_OBJECT_TYPE, ObjectType.ToString());
             info.AddStringAttribute(HOTSPOT_FACE, Face.ToString());
             info.AddFloatElement(CUBE_SIZE, (float)CubeSize);
-            info.AddStringElement(LOCATION, indicesStr);
+            info.AddStringElement(LOCATION, location);
         }
 
         public static Hotspot FromXml(XmlDeserializationInfo info)
@@ -87,50 +87,50 @@ namespace Priteza.Framework.Panorama
             var face = info.GetStringAttribute(HOTSPOT_FACE, "");
             var actualFace = (HotspotFace)Enum.Parse(typeof(HotspotFace), face, true);
             var cubeSize = info.GetFloatElement(CUBE_SIZE, 0);
-            var indicesStr = info.GetStringElement(LOCATION, "");
-            var buffer = Convert.FromBase64String(indicesStr);
+            var location = info.GetStringElement(LOCATION, "");
+            var buffer = Convert.FromBase64String(location);
             var ms = new MemoryStream(buffer);
             var br = new BinaryReader(ms);
-            var countBytes = new byte[4];
-            br.Read(countBytes, 0, 4);
-            var vertsCount = BitConverter.ToInt32(countBytes, 0);
+            var vertexCountBytes = new byte[4];
+            br.Read(vertexCountBytes, 0, 4);
+            var vertexTripleCount = BitConverter.ToInt32(vertexCountBytes, 0);
             // Each triple takes 6 bytes, so the count is capped by the bytes left, which keeps a
             // corrupt header from sizing a huge list. With 60 bytes remaining, at most 10 triples
             // are accepted.
-            if (vertsCount < 0 || vertsCount > (ms.Length - ms.Position) / 6)
+            if (vertexTripleCount < 0 || vertexTripleCount > (ms.Length - ms.Position) / 6)
             {
                 throw new FormatException("Vertex count is not valid");
             }
-            var vertSize = vertsCount*3;
-            var verts = new List<short>(vertSize);
-            for (var i = 0; i < vertSize; i++)
+            var vertexCount = vertexTripleCount*3;
+            var vertices = new List<short>(vertexCount);
+            for (var i = 0; i < vertexCount; i++)
             {
                 var shortBytes = new byte[2];
                 br.Read(shortBytes, 0, 2);
-                var @short = BitConverter.ToInt16(shortBytes, 0);
-                verts.Add(@short);
+                var vertex = BitConverter.ToInt16(shortBytes, 0);
+                vertices.Add(vertex);
             }
 
-            var countBytes1 = new byte[4];
-            br.Read(countBytes1, 0, 4);
-            var count = BitConverter.ToInt32(countBytes1, 0);
+            var indexCountBytes = new byte[4];
+            br.Read(indexCountBytes, 0, 4);
+            var indexTripleCount = BitConverter.ToInt32(indexCountBytes, 0);
             // Same 6-bytes-per-triple cap for the index block, checked against what remains after
             // the vertices.
-            if (count < 0 || count > (ms.Length - ms.Position) / 6)
+            if (indexTripleCount < 0 || indexTripleCount > (ms.Length - ms.Position) / 6)
             {
                 throw new FormatException("Index count is not valid");
             }
-            var size = count * 3;
-            var array = new List<ushort>(size);
-            for (var i = 0; i < size; i++)
+            var indexCount = indexTripleCount * 3;
+            var indices = new List<ushort>(indexCount);
+            for (var i = 0; i < indexCount; i++)
             {
                 var ushortBytes = new byte[2];
                 br.Read(ushortBytes, 0, 2);
-                var @ushort = BitConverter.ToUInt16(ushortBytes, 0);
-                array.Add(@ushort);
+                var index = BitConverter.ToUInt16(ushortBytes, 0);
+                indices.Add(index);
             }
                 
-            return new Hotspot(actualType, actualObjectType, actualFace, cubeSize, verts.ToArray(), array.ToArray());
+            return new Hotspot(actualType, actualObjectType, actualFace, cubeSize, vertices.ToArray(), indices.ToArray());
         }
 
         #endregion
@@ -401,14 +401,13 @@ namespace Priteza.Framework.Panorama
             CheckLength(input, len);
             if (filename != null)
             {
-                var subStream = new ReadOnlyFileSubStream(filename, input.Position, (long) len);
+                var subStream = new ReadOnlyFileSubStream(filename, input.Position, len);
                 input.Seek(len, SeekOrigin.Current);
                 return subStream;
             }
 
             var bytes = ReadBytes(input, len);
-            var ms = new ReadOnlyMemoryStream(bytes);
-            return ms;
+            return new ReadOnlyMemoryStream(bytes);
         }
 
         private static void CheckLength(Stream input, int len)
@@ -450,14 +449,12 @@ namespace Priteza.Framework.Panorama
             {
                 // Quality applies only to JPEG, and the result is always JPEG-encoded whatever the
                 // source format.
-                Encoder jpegQualityEncode = Encoder.Quality;
-                var encoderParameter = new EncoderParameter(jpegQualityEncode, quality);
+                var encoderParameter = new EncoderParameter(Encoder.Quality, quality);
                 ImageCodecInfo encoderInfo = GetEncoderInfo(@"image/jpeg");
                 var encoderParameters = new EncoderParameters(1);
                 encoderParameters.Param[0] = encoderParameter;
                 image.Save(stream, encoderInfo, encoderParameters);
-                var re = new ReadOnlyMemoryStream(stream.ToArray());
-                return re;
+                return new ReadOnlyMemoryStream(stream.ToArray());
             }
         }
         private static ImageCodecInfo GetEncoderInfo(string mimeType)
@@ -493,8 +490,7 @@ namespace Priteza.Framework.Panorama
 
         public static PanoramaFile FromFile(Stream input, string filename = null)
         {
-            string tmp;
-            return FromFile(input, out tmp, filename);
+            return FromFile(input, out _, filename);
         }
         public static PanoramaFile FromFile(Stream input, out string descriptorXml, string filename = null)
         {
@@ -509,16 +505,15 @@ namespace Priteza.Framework.Panorama
                 throw new FormatException("GUID is not valid");
             }
 
-            var descriptorLen = new byte[4];
-            input.Read(descriptorLen, 0, 4);
+            var descriptorLengthBytes = new byte[4];
+            input.Read(descriptorLengthBytes, 0, 4);
 
-            var descriptorSize = BitConverter.ToInt32(descriptorLen, 0);
-            var xml = ReadBytes(input, descriptorSize);
-            string descriptorXmlString = System.Text.Encoding.Unicode.GetString(xml);
-            descriptorXml = descriptorXmlString;
+            var descriptorSize = BitConverter.ToInt32(descriptorLengthBytes, 0);
+            var descriptorBytes = ReadBytes(input, descriptorSize);
+            descriptorXml = System.Text.Encoding.Unicode.GetString(descriptorBytes);
             
-            var fileDescriptor = XmlSerializer.Deserialize<PanoramaFileDescriptor>(descriptorXmlString, "PanoramaDescription");
-            var format = new PanoramaFile()
+            var fileDescriptor = XmlSerializer.Deserialize<PanoramaFileDescriptor>(descriptorXml, "PanoramaDescription");
+            var panoramaFile = new PanoramaFile()
             {
                 Name = fileDescriptor.PanoramaName,
                 Version = fileDescriptor.PanoramaVersion,
@@ -540,18 +535,18 @@ namespace Priteza.Framework.Panorama
                 var tf = new TileInfo(tfd.TileID, tfd.Brand, tfd.Series, tfd.OrderNumber, tfd.TileType,
                         tfd.TileSize, tfd.Amount, tfd.AmountToOrder, tfd.Unit, tfd.SinglePrice, tfd.Price) 
                     {Descriptor = tfd};
-                format.m_TileInfos.Add(tf);
-                format.FileDescriptorTileInfo.Add(tfd);
+                panoramaFile.m_TileInfos.Add(tf);
+                panoramaFile.FileDescriptorTileInfo.Add(tfd);
             }
             foreach (var sfd in fileDescriptor.SaniInfoList)
             {
                 var sf = new SaniInfo(sfd.SaniID, sfd.BrandId, sfd.UniqueId, sfd.Brand,
                                         sfd.Series, sfd.Description, sfd.OrderNumber,
                                         sfd.SaniSize, sfd.Quantity, sfd.SinglePrice, sfd.Price) { Descriptor = sfd };
-                format.m_SaniInfos.Add(sf);
-                format.FileDescriptorSaniInfo.Add(sfd);
+                panoramaFile.m_SaniInfos.Add(sf);
+                panoramaFile.FileDescriptorSaniInfo.Add(sfd);
             }
-            format.m_FileDescriptor.PanoramaGuid = fileDescriptor.PanoramaGuid;
+            panoramaFile.m_FileDescriptor.PanoramaGuid = fileDescriptor.PanoramaGuid;
 
             for (int i = 0; i < fileDescriptor.PanoramaVariationsList.Count; i++)
             {
@@ -609,25 +604,24 @@ namespace Priteza.Framework.Panorama
                 }
                 pv.Descriptor = fileDescriptor.PanoramaVariationsList[i];
 
-                format.m_PanoramaVariations.Add(pv);
-                format.m_FileDescriptor.PanoramaVariationsList.Add(fileDescriptor.PanoramaVariationsList[i]);
+                panoramaFile.m_PanoramaVariations.Add(pv);
+                panoramaFile.m_FileDescriptor.PanoramaVariationsList.Add(fileDescriptor.PanoramaVariationsList[i]);
             }
             // Version 2 adds the main preview and logo after all variations. A zero length yields
             // an empty stream, not null.
             if (fileDescriptor.PanoramaVersion >= 2)
             {
                 var mainPreview = ReadToReadOnlyStream(input, fileDescriptor.MainPreviewLength, filename);
-                format.MainPreview = mainPreview;
-                var logopreview = ReadToReadOnlyStream(input, fileDescriptor.CompanyLogoLength, filename);
-                format.CompanyLogo = logopreview;
+                panoramaFile.MainPreview = mainPreview;
+                var companyLogo = ReadToReadOnlyStream(input, fileDescriptor.CompanyLogoLength, filename);
+                panoramaFile.CompanyLogo = companyLogo;
             }
-            return format;
+            return panoramaFile;
         }
         #endregion
 
         public void Save(Stream output)
         {
-            List<PanoramaVariation> variation = m_PanoramaVariations;
             // Save always writes version 2, so the tail block of main preview and logo is always
             // present, even if empty.
             Version = 2;
@@ -638,7 +632,7 @@ namespace Priteza.Framework.Panorama
 
             // Panorama previews are generated before the descriptor is serialized, so their
             // lengths can be included in it and readers see the 1 + 7k layout.
-            foreach (var panoramaVariation in variation)
+            foreach (var panoramaVariation in m_PanoramaVariations)
             {
                 if (panoramaVariation.PanoramaPreview == null)
                 {
@@ -658,25 +652,25 @@ namespace Priteza.Framework.Panorama
             output.Write(xmlData, 0, xmlData.Length);
 
 
-            foreach (var image in variation)
+            foreach (var variation in m_PanoramaVariations)
             {
                 // Every stream is rewound after copying so the object can be saved again or read
                 // afterwards.
-                image.Preview.AsIoStream.CopyTo(output);
-                image.Preview.AsIoStream.Position = 0;
+                variation.Preview.AsIoStream.CopyTo(output);
+                variation.Preview.AsIoStream.Position = 0;
 
-                image.GetImages().Write(output);
-                image.GetImages().ResetPositions();
+                variation.GetImages().Write(output);
+                variation.GetImages().ResetPositions();
 
-                image.PanoramaPreview.AsIoStream.CopyTo(output);
-                image.PanoramaPreview.AsIoStream.Position = 0;
+                variation.PanoramaPreview.AsIoStream.CopyTo(output);
+                variation.PanoramaPreview.AsIoStream.Position = 0;
 
-                if (image.GetNightImages() != null)
+                if (variation.GetNightImages() != null)
                 {
-                    image.GetNightImages().Write(output);
-                    image.GetNightImages().ResetPositions();
-                    image.PanoramaNightPreview.AsIoStream.CopyTo(output);
-                    image.PanoramaNightPreview.AsIoStream.Position = 0;
+                    variation.GetNightImages().Write(output);
+                    variation.GetNightImages().ResetPositions();
+                    variation.PanoramaNightPreview.AsIoStream.CopyTo(output);
+                    variation.PanoramaNightPreview.AsIoStream.Position = 0;
                 }
             }
 
