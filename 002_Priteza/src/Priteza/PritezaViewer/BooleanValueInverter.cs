@@ -15,14 +15,12 @@ namespace Priteza.PritezaViewer
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            bool ret = (bool)value;
-            return !ret;
+            return !(bool)value;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            bool ret = (bool)value;
-            return !ret;
+            return !(bool)value;
         }
         #endregion
     }

@@ -29,7 +29,7 @@ namespace WPFControls.PanoramaViewer
 		private const double MaxFoV = 120.0;
 		private const double MinFoV = 40.0;
 
-		private readonly string _executionScope;
+		private readonly string _resourcesFolder;
 		private bool _mouseDown;
 		private Point _mouseLastPosition;
 		private double _phi;
@@ -46,7 +46,7 @@ namespace WPFControls.PanoramaViewer
 		public CubicPanoramaViewer()
 		{
 			// Pack URI prefix pointing at Resources inside this control's own assembly.
-			_executionScope = string.Format(ResourcePath, Assembly.GetExecutingAssembly().GetName().Name);
+			_resourcesFolder = string.Format(ResourcePath, Assembly.GetExecutingAssembly().GetName().Name);
 
 			// Runs before InitializeComponent, so the icon keys exist when the XAML references
 			// them.
@@ -58,13 +58,13 @@ namespace WPFControls.PanoramaViewer
 
 		private void InitializeResources()
 		{
-			var bmp = new BitmapImage(new Uri(_executionScope + "SunWeb-Selected-01.png"));
+			var bmp = new BitmapImage(new Uri(_resourcesFolder + "SunWeb-Selected-01.png"));
 			Resources.Add("SunWeb-Selected-01", bmp);
-			bmp = new BitmapImage(new Uri(_executionScope + "MoonWeb-Selected-01.png"));
+			bmp = new BitmapImage(new Uri(_resourcesFolder + "MoonWeb-Selected-01.png"));
 			Resources.Add("MoonWeb-Selected-01", bmp);
-			bmp = new BitmapImage(new Uri(_executionScope + "SunWeb-01.png"));
+			bmp = new BitmapImage(new Uri(_resourcesFolder + "SunWeb-01.png"));
 			Resources.Add("SunWeb-01", bmp);
-			bmp = new BitmapImage(new Uri(_executionScope + "MoonWeb-01.png"));
+			bmp = new BitmapImage(new Uri(_resourcesFolder + "MoonWeb-01.png"));
 			Resources.Add("MoonWeb-01", bmp);
 		}
 
@@ -136,7 +136,7 @@ namespace WPFControls.PanoramaViewer
 				_phi -= _stopWatch.Elapsed.TotalMilliseconds * 0.0001 * _currentSpeed;
 
 				// accelerate
-				if (_currentSpeed < 1)
+				if (_currentSpeed < MaxSpeed)
 				{
 					// Ramps up from rest. A 16 ms frame adds 0.016, so full speed is reached after
 					// about one second. Any overshoot is set back to 1 on the next frame.
@@ -144,7 +144,7 @@ namespace WPFControls.PanoramaViewer
 				}
 				else
 				{
-					_currentSpeed = 1;
+					_currentSpeed = MaxSpeed;
 				}
 
 				ClampPhiAndDelta();
@@ -205,8 +205,8 @@ namespace WPFControls.PanoramaViewer
 
 				// Scales the drag by the zoom. At 90° one pixel turns 0.004 rad, at 45° it turns
 				// 0.002, so the image moves about the same on screen.
-				double fovKoef = camera.FieldOfView / 45.0;
-				double speedScale = 0.002 * fovKoef;
+				double fovFactor = camera.FieldOfView / 45.0;
+				double speedScale = 0.002 * fovFactor;
 
 				_phi -= dx * speedScale;
 				_delta -= dy * speedScale;
@@ -305,23 +305,23 @@ namespace WPFControls.PanoramaViewer
 				_idleTimer = null;
 			}
 
-			double speedScale = 1.05;
-			double scaleMult = 1.0;
+			double zoomPerNotch = 1.05;
+			double zoom = 1.0;
 			// One wheel notch is 120, and the integer division counts whole notches. Each notch
 			// zooms 5%, so three notches give 1.05³ ≈ 1.158. A delta under 120 gives no zoom.
 			for (var n = 0; n < Math.Abs(e.Delta / 120); n++)
 			{
-				scaleMult *= speedScale;
+				zoom *= zoomPerNotch;
 			}
 
 			if (e.Delta > 0)
 			{
 				// Wheel forward narrows the field of view, which zooms in.
-				camera.FieldOfView /= scaleMult;
+				camera.FieldOfView /= zoom;
 			}
 			else if (e.Delta < 0)
 			{
-				camera.FieldOfView *= scaleMult;
+				camera.FieldOfView *= zoom;
 			}
 
 			// The zoom is held between 40° and 120°.

@@ -20,7 +20,7 @@ namespace WPFControls.PanoramaViewer
         /// embedded Resources folder.
         /// </summary>
         private const string RESOURCES_PATH = @"pack://application:,,,/{0};component/Resources/";
-        private bool _isPanoramaClicked = false;
+        private bool _isFullScreen = false;
 
         private readonly string resFolder;
 
@@ -221,9 +221,9 @@ namespace WPFControls.PanoramaViewer
         {
             // Local toggle state; the host can overwrite it through RefreshFullScreen when full
             // screen changes elsewhere.
-            _isPanoramaClicked = !_isPanoramaClicked;
+            _isFullScreen = !_isFullScreen;
 
-            _imageFullScreenMode.Source = _isPanoramaClicked
+            _imageFullScreenMode.Source = _isFullScreen
                                               ? (BitmapImage) Resources["FullScreenSelected-01"]
                                               : (BitmapImage) Resources["FullScreen-01"];
 
@@ -231,7 +231,7 @@ namespace WPFControls.PanoramaViewer
             {
                 ButtonFullScreenClick(this, new ButtonFullScreenClickArgs
                                                 {
-                                                    IsButtonClicked = _isPanoramaClicked
+                                                    IsButtonClicked = _isFullScreen
                                                 });
             }
         }
@@ -240,10 +240,10 @@ namespace WPFControls.PanoramaViewer
         /// Syncs the button icon with full-screen state set by the host, without raising
         /// ButtonFullScreenClick.
         /// </summary>
-        public void RefreshFullScreen(bool isEnable)
+        public void RefreshFullScreen(bool isFullScreen)
         {
-            _isPanoramaClicked = isEnable;
-            _imageFullScreenMode.Source = _isPanoramaClicked
+            _isFullScreen = isFullScreen;
+            _imageFullScreenMode.Source = _isFullScreen
                                               ? (BitmapImage)Resources["FullScreenSelected-01"]
                                               : (BitmapImage)Resources["FullScreen-01"];
         }
@@ -280,23 +280,23 @@ namespace WPFControls.PanoramaViewer
         private void InitializeResources()
         {
 
-            BitmapImage imgage = new BitmapImage(new Uri(resFolder + "VariationWeb-01.png"));
-            Resources.Add("VariationWeb-01", imgage);
+            BitmapImage image = new BitmapImage(new Uri(resFolder + "VariationWeb-01.png"));
+            Resources.Add("VariationWeb-01", image);
 
-            imgage = new BitmapImage(new Uri(resFolder + "VariationWeb-Selected-01.png"));
-            Resources.Add("VariationWeb-Selected-01", imgage);
+            image = new BitmapImage(new Uri(resFolder + "VariationWeb-Selected-01.png"));
+            Resources.Add("VariationWeb-Selected-01", image);
 
-            imgage = new BitmapImage(new Uri(resFolder + "FullScreen-01.png"));
-            Resources.Add("FullScreen-01", imgage);
+            image = new BitmapImage(new Uri(resFolder + "FullScreen-01.png"));
+            Resources.Add("FullScreen-01", image);
 
-            imgage = new BitmapImage(new Uri(resFolder + "FullScreenSelected-01.png"));
-            Resources.Add("FullScreenSelected-01", imgage);
+            image = new BitmapImage(new Uri(resFolder + "FullScreenSelected-01.png"));
+            Resources.Add("FullScreenSelected-01", image);
 
-            imgage = new BitmapImage(new Uri(resFolder + "SunMoonWeb-01.png"));
-            Resources.Add("SunMoonWeb-01", imgage);
+            image = new BitmapImage(new Uri(resFolder + "SunMoonWeb-01.png"));
+            Resources.Add("SunMoonWeb-01", image);
 
-            imgage = new BitmapImage(new Uri(resFolder + "SunMoonWeb-Selected-01.png"));
-            Resources.Add("SunMoonWeb-Selected-01", imgage);
+            image = new BitmapImage(new Uri(resFolder + "SunMoonWeb-Selected-01.png"));
+            Resources.Add("SunMoonWeb-Selected-01", image);
         }
 
 

@@ -15,7 +15,7 @@ namespace Priteza.PritezaViewer.Layout
             // Subscribes to the singleton viewer; these handlers keep every layout instance
             // reachable for the viewer's lifetime.
             Viewer.Instance.Initialized += OnPritezaViewerInitialized;
-            Viewer.Instance.Exit += OnPritezaViewerOnExit;
+            Viewer.Instance.Exit += OnPritezaViewerExit;
         }
 
         public virtual PropertiesContent PropertiesContent
@@ -63,7 +63,7 @@ namespace Priteza.PritezaViewer.Layout
             }
         }
 
-        private void OnPritezaViewerOnExit(object sender, ExitEventArgs exitEventArgs)
+        private void OnPritezaViewerExit(object sender, ExitEventArgs exitEventArgs)
         {
             if (IsActive)
             {

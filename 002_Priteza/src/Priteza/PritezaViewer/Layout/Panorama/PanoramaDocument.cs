@@ -6,10 +6,7 @@ namespace Priteza.PritezaViewer.Layout.Panorama
 {
     public class PanoramaDocument : IViewerDocument
     {
-        /// <summary>
-        /// Holds the opened PanoramaFile itself, not a file name.
-        /// </summary>
-        public PanoramaFile PanoramaFileName
+        public PanoramaFile PanoramaFile
         {
             get;
             set;

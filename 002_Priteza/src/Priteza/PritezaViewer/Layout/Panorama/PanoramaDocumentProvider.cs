@@ -32,9 +32,7 @@ namespace Priteza.PritezaViewer.Layout.Panorama
             PanoramaDocument document = new PanoramaDocument();
 
             // A read failure propagates to the caller; ReadPercentageChanged is never raised here.
-            PanoramaFile file = PanoramaFile.FromFile(stream, null);
-
-            document.PanoramaFileName = file;
+            document.PanoramaFile = PanoramaFile.FromFile(stream, null);
             return document;
         }
     }

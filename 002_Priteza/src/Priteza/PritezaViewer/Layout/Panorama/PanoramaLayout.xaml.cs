@@ -27,9 +27,9 @@ namespace Priteza.PritezaViewer.Layout.Panorama {
                 viewer.ClearPanorama();
                 return;
             }
-            // Loads the file named by the document; the false argument is passed through to
-            // SetPanorama unchanged.
-            viewer.SetPanorama(panoramaDocument.PanoramaFileName, false);
+            // Shows the document's file; the false argument is passed through to SetPanorama
+            // unchanged.
+            viewer.SetPanorama(panoramaDocument.PanoramaFile, false);
         }
 
         private void OnMenuFileOpen(object sender, System.Windows.RoutedEventArgs e) {

@@ -26,12 +26,12 @@ namespace Priteza.PritezaViewer.Layout.Scene3D
         private bool m_animating;
         private bool m_validContent = true;
         private Scene3DViewerDocument c_document;
-        private VeltaZa.Mediate.ControlAdapter c_graphicDevise;
+        private VeltaZa.Mediate.ControlAdapter c_graphicDevice;
         private ViewpointManager m_viewpointManager;
         private WFNavigationControlWrapper m_navigationControlWrapper;
         private WFControl3D m_wfControl3D;
         private bool m_isUpdatingControls;
-        private bool m_navigationPanelVisivleBefore;
+        private bool m_navigationPanelVisibleBefore;
         #endregion Fields
 		#region Public Members
 		/// <summary>
@@ -60,7 +60,7 @@ namespace Priteza.PritezaViewer.Layout.Scene3D
                 m_isUpdatingControls = true;
                 // All scene settings changes are grouped between BeginEdit and EndEdit; the
                 // finally block closes the edit even when an unknown quality throws.
-                this.c_graphicDevise.SceneGraph.BeginEdit();
+                this.c_graphicDevice.SceneGraph.BeginEdit();
 
                 var settings = Viewer.Instance.Settings;
 
@@ -70,17 +70,17 @@ namespace Priteza.PritezaViewer.Layout.Scene3D
                 {
                     case ImageQuality.Fast:
                         VeltaZa.Mediate.PritezaEngine.Instance.ImageQuality = VeltaZa.Mediate.ImageQuality.Fast;
-                    	this.c_graphicDevise.SceneGraph.Settings.VisualisationQuality = VisualisationQuality.Fast;
+                    	this.c_graphicDevice.SceneGraph.Settings.VisualisationQuality = VisualisationQuality.Fast;
                         break;
 
                     case ImageQuality.Balanced:
                         VeltaZa.Mediate.PritezaEngine.Instance.ImageQuality = VeltaZa.Mediate.ImageQuality.Balanced;
-						this.c_graphicDevise.SceneGraph.Settings.VisualisationQuality = VisualisationQuality.Fast;
+						this.c_graphicDevice.SceneGraph.Settings.VisualisationQuality = VisualisationQuality.Fast;
                         break;
 
                     case ImageQuality.Best:
                         VeltaZa.Mediate.PritezaEngine.Instance.ImageQuality = VeltaZa.Mediate.ImageQuality.Best;
-						this.c_graphicDevise.SceneGraph.Settings.VisualisationQuality = VisualisationQuality.Best;
+						this.c_graphicDevice.SceneGraph.Settings.VisualisationQuality = VisualisationQuality.Best;
                         break;
 
                     default:
@@ -89,25 +89,25 @@ namespace Priteza.PritezaViewer.Layout.Scene3D
                         throw new ArgumentOutOfRangeException();
                 }
 
-                this.c_graphicDevise.RenderingMode = (VeltaZa.Rendering.RenderingMode)settings.RenderingMode;
+                this.c_graphicDevice.RenderingMode = (VeltaZa.Rendering.RenderingMode)settings.RenderingMode;
                 
                 // On first start, when advanced mode is not available, Simple rendering replaces
                 // the stored mode and is saved back into the settings so the choice persists.
                 if (Viewer.Instance.Settings.FirstStart && !Viewer.Instance.UIManager.IsAdvancedModeAvailable)
                 {
-                    this.c_graphicDevise.RenderingMode = VeltaZa.Rendering.RenderingMode.Simple;
+                    this.c_graphicDevice.RenderingMode = VeltaZa.Rendering.RenderingMode.Simple;
                     settings.RenderingMode = (int)VeltaZa.Rendering.RenderingMode.Simple;
                 }
 
                 var reflection = settings.Reflection;
                 // The stored reflection type applies only while reflections are on; otherwise None
                 // is set regardless of the type.
-                this.c_graphicDevise.SceneGraph.Settings.Reflection = reflection ? (VeltaZa.Scene.Settings.Reflection)settings.ReflectionType : VeltaZa.Scene.Settings.Reflection.None;
+                this.c_graphicDevice.SceneGraph.Settings.Reflection = reflection ? (VeltaZa.Scene.Settings.Reflection)settings.ReflectionType : VeltaZa.Scene.Settings.Reflection.None;
                 m_menuReflection.IsChecked = reflection;
 
                 var shadows = m_menuShadows.IsChecked = settings.EnableShadows;
-                this.c_graphicDevise.SceneGraph.Settings.Shadows = shadows;
-                this.c_graphicDevise.SceneGraph.Settings.ShadowsDensity = settings.ShadowDensity;
+                this.c_graphicDevice.SceneGraph.Settings.Shadows = shadows;
+                this.c_graphicDevice.SceneGraph.Settings.ShadowsDensity = settings.ShadowDensity;
                 m_menuShadows.IsChecked = shadows;
 
                 m_menuControlPanel.IsChecked = this.m_viewpointsControl.Visibility == Visibility.Visible;
@@ -129,7 +129,7 @@ namespace Priteza.PritezaViewer.Layout.Scene3D
             }
             finally
             {
-                this.c_graphicDevise.SceneGraph.EndEdit();
+                this.c_graphicDevice.SceneGraph.EndEdit();
                 m_isUpdatingControls = false;
             }
         }
@@ -248,7 +248,7 @@ namespace Priteza.PritezaViewer.Layout.Scene3D
             m_menuNavigationPanel.IsChecked = visible;
             // A manual toggle clears the remembered state, so the end of a tour does not reopen a
             // panel the user has changed meanwhile.
-            m_navigationPanelVisivleBefore = false;
+            m_navigationPanelVisibleBefore = false;
         }
 
 
@@ -413,8 +413,8 @@ namespace Priteza.PritezaViewer.Layout.Scene3D
                 // subscribed once, so later activations reuse them without doubling handlers.
                 if (m_validContent)
                 {
-                    this.InitializedGraphics();
-                    this.m_viewpointManager = new ViewpointManager(this.c_graphicDevise.SceneGraph);
+                    this.InitializeGraphics();
+                    this.m_viewpointManager = new ViewpointManager(this.c_graphicDevice.SceneGraph);
                     this.m_viewpointManager.ViewpointActivated += this.OnViewpointManagerViewpointActivated;
                     this.m_viewpointManager.AnimationStarted += this.OnAnimationManagerAnimationStarted;
                     this.m_viewpointManager.AnimationStopped += this.OnAnimationManagerAnimationStopped;
@@ -468,9 +468,9 @@ namespace Priteza.PritezaViewer.Layout.Scene3D
             this.OnUpdateControls();
 
 			// Scene rebuild runs on both activation and deactivation, so m_viewpointManager and
-			// c_graphicDevise must already exist here; deactivating before the first activation
+			// c_graphicDevice must already exist here; deactivating before the first activation
 			// reaches null fields.
-			this.c_graphicDevise.SceneGraph.BeginEdit(true);
+			this.c_graphicDevice.SceneGraph.BeginEdit(true);
 			try
 			{
 				// Any running tour is stopped before the viewpoint lists are cleared, so the
@@ -479,17 +479,17 @@ namespace Priteza.PritezaViewer.Layout.Scene3D
 				this.m_viewpointManager.Viewpoints.Clear();
 				this.m_viewpointsControl.Viewpoints.Clear();
 
-				this.c_graphicDevise.SceneGraph.RemoveAllDrawingObjects();
-				this.c_graphicDevise.SceneGraph.RemoveAllLights();
+				this.c_graphicDevice.SceneGraph.RemoveAllDrawingObjects();
+				this.c_graphicDevice.SceneGraph.RemoveAllLights();
 				// The generation is changed after objects and lights are removed; the importer
 				// receives the new generation value for the content it adds.
-				this.c_graphicDevise.ChangeGeneration();
+				this.c_graphicDevice.ChangeGeneration();
 
 				// With no document only the cleared, empty scene remains.
 				if (this.c_document != null)
 				{
                     List<ViewpointsAnimation.Viewpoint> viewpoints;
-                    Scene3DImporter.Import(c_graphicDevise.SceneGraph, c_graphicDevise.Generation, this.c_document.SceneImage, out viewpoints);
+                    Scene3DImporter.Import(c_graphicDevice.SceneGraph, c_graphicDevice.Generation, this.c_document.SceneImage, out viewpoints);
 					foreach (var viewpoint in viewpoints)
 					{
 						this.m_viewpointManager.Viewpoints.Add(viewpoint);
@@ -504,7 +504,7 @@ namespace Priteza.PritezaViewer.Layout.Scene3D
 			}
 			finally
 			{
-				this.c_graphicDevise.SceneGraph.EndEdit();
+				this.c_graphicDevice.SceneGraph.EndEdit();
 			}
 
 			this.Update3DControl();
@@ -664,7 +664,7 @@ namespace Priteza.PritezaViewer.Layout.Scene3D
 			this.m_viewpointsControl.IsAnimating = false;
 
             // The navigation panel is shown again only if it was hidden when the tour started.
-            if (m_navigationPanelVisivleBefore)
+            if (m_navigationPanelVisibleBefore)
                 m_navigationControl.Visibility = Visibility.Visible;
 		}
 
@@ -674,12 +674,12 @@ namespace Priteza.PritezaViewer.Layout.Scene3D
             // restored when the tour stops.
             if (m_menuNavigationPanel.IsChecked)
             {
-                m_navigationPanelVisivleBefore = true;
+                m_navigationPanelVisibleBefore = true;
                 m_navigationControl.Visibility = Visibility.Collapsed;
             }
 		}
 
-		private void InitializedGraphics()
+		private void InitializeGraphics()
 		{
 			// The 3D control is a Windows Forms control filling a WindowsFormsHost placed in the
 			// Content border, and its ControlAdapter becomes the graphic device used by the whole
@@ -690,7 +690,7 @@ namespace Priteza.PritezaViewer.Layout.Scene3D
 				};
 			// A double click on the 3D view toggles full screen through the settings.
 			this.m_wfControl3D.MouseDoubleClick += (sender, args) => Viewer.Instance.Settings.FullScreen = !Viewer.Instance.Settings.FullScreen;
-			this.c_graphicDevise = this.m_wfControl3D.ControlAdapter;
+			this.c_graphicDevice = this.m_wfControl3D.ControlAdapter;
 
 			var host = new WindowsFormsHost
 			{
