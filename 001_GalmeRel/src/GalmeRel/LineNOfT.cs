@@ -27,15 +27,12 @@ namespace GalmeRel {
 
 		[Pure]
 		public T GetNearestPoint(T point) {
-			var rayOrig = this.Start;     // ray origin
-			var d = this.Direction;       // ray direction
-			var origTargVector = rayOrig.Subtract(point);
+			var origTargVector = Start.Subtract(point);
 			// Removes the component along the direction from the offset, leaving only the
 			// perpendicular part. Adding that to the point gives the foot of the perpendicular on
 			// the line.
-			var tmp = origTargVector.Subtract(d.Scale(VectorExtensions.Dot (origTargVector, d)));
-			var res = point.Add(tmp);
-			return res;
+			var perpendicular = origTargVector.Subtract(Direction.Scale(VectorExtensions.Dot (origTargVector, Direction)));
+			return point.Add(perpendicular);
 		}
 
 		[Pure]
@@ -44,7 +41,7 @@ namespace GalmeRel {
 		}
 
 		[Pure]
-		public bool IsParallelTo(LineN<T> other, float epsilon = 1e-06f) {
+		public bool IsParallelTo(LineN<T> other, float epsilon = LineN.ParallelLinesTestEpsilon) {
 			// Works only because directions are unit length, so opposite directions are exact
 			// negatives of each other.
 			return Direction.EpsilonEquals (other.Direction, epsilon) || Direction.EpsilonEquals (other.Direction.Scale(-1f), epsilon);
