@@ -17,14 +17,14 @@ namespace GalmeRel
         /// </summary>
         public static TriangularMeshEdgeKind[] DetectForIndexedTriangularMesh(ushort[] indexes, Float3[] vertexes)
         {
-            var indexes2 = new int[indexes.Length];
+            var intIndexes = new int[indexes.Length];
 
             for (int i = 0; i < indexes.Length; i++)
             {
-                indexes2[i] = indexes[i];
+                intIndexes[i] = indexes[i];
             }
 
-            return DetectForIndexedTriangularMesh(indexes2, vertexes);
+            return DetectForIndexedTriangularMesh(intIndexes, vertexes);
         }
 
         public static TriangularMeshEdgeKind[] DetectForIndexedTriangularMesh(int[] indexes, Float3[] vertexes)
@@ -52,7 +52,7 @@ namespace GalmeRel
                 var t = i1 * 3;
                 for (int j1 = 0; j1 < 3; j1++)
                 {
-                    bool find = false;
+                    bool found = false;
                     TriangularMeshEdgeKind cur = GetSideFromIndex(j1);
                     int j, k;
                     GetJAndKFromInfo(cur, out j, out k);
@@ -72,7 +72,7 @@ namespace GalmeRel
                         if (indexA == indexC && indexB == indexD || indexA == indexD && indexB == indexC)
                         {
                             commonEdgesGroup.Add(new TriangularMeshEdgeInfo() { PrimitiveIndex = i1, Kind = cur });
-                            find = true;
+                            found = true;
                             break;
                         }
                     }
@@ -80,13 +80,13 @@ namespace GalmeRel
                     var vecA = vertexes[indexA];
                     var vecB = vertexes[indexB];
 
-                    if (!find)
+                    if (!found)
                     {
                         foreach (var commonEdgesGroup in allCommonEdgesGroups)
                         {
                             // Only groups whose first entry is a side return two points, so other
                             // entries are passed over.
-                            var commonVertexes = ConstructCommonVerxesFromTrianglePrimitiveEdgeInfo(commonEdgesGroup[0], indexes, vertexes);
+                            var commonVertexes = ConstructCommonVertexesFromTrianglePrimitiveEdgeInfo(commonEdgesGroup[0], indexes, vertexes);
 
                             if (commonVertexes.Length == 2)
                             {
@@ -97,14 +97,14 @@ namespace GalmeRel
                                     vecA.EpsilonEquals(vecD, PointEqualityEpsilon) && vecB.EpsilonEquals(vecC, PointEqualityEpsilon))
                                 {
                                     commonEdgesGroup.Add(new TriangularMeshEdgeInfo() { PrimitiveIndex = i1, Kind = cur });
-                                    find = true;
+                                    found = true;
                                     break;
                                 }
                             }
                         }
                     }
 
-                    if (!find)
+                    if (!found)
                     {
                         var newGroup = new List<TriangularMeshEdgeInfo>() { new TriangularMeshEdgeInfo() { PrimitiveIndex = i1, Kind = cur } };
                         allCommonEdgesGroups.Add(newGroup);
@@ -173,10 +173,10 @@ namespace GalmeRel
 
                             for (int l = 0; l < 3; l++)
                             {
-                                var commontIndex = indexes[triangleJ * 3 + l];
-                                var commontPosition = vertexes[commontIndex];
+                                var commonIndex = indexes[triangleJ * 3 + l];
+                                var commonPosition = vertexes[commonIndex];
 
-                                if (currentIndex == commontIndex || currentPosition.EpsilonEquals(commontPosition, PointEqualityEpsilon))
+                                if (currentIndex == commonIndex || currentPosition.EpsilonEquals(commonPosition, PointEqualityEpsilon))
                                 {
                                     var kind = GetEdgeInfoFromIndex(l);
 
@@ -219,7 +219,7 @@ namespace GalmeRel
         /// <summary>
         /// Only single flag values are handled; combined flags throw ArgumentOutOfRangeException.
         /// </summary>
-        private static Float3[] ConstructCommonVerxesFromTrianglePrimitiveEdgeInfo(TriangularMeshEdgeInfo edge1, IList<int> indexes, IList<Float3> vertexes)
+        private static Float3[] ConstructCommonVertexesFromTrianglePrimitiveEdgeInfo(TriangularMeshEdgeInfo edge1, IList<int> indexes, IList<Float3> vertexes)
         {
             switch (edge1.Kind)
             {
