@@ -51,12 +51,12 @@ namespace GalmeRel
 
             Float3 vector;
             // Compares squared lengths with the squared radius, avoiding a square root per corner.
-            float sphereRadius = sphere.Radius * sphere.Radius;
+            float radiusSquared = sphere.Radius * sphere.Radius;
             float x = sphere.Center.X - box.Minimum.X;
             float y = sphere.Center.Y - box.Maximum.Y;
             float z = sphere.Center.Z - box.Maximum.Z;
             vector = new Float3(x, y, z);
-            if (vector.LengthSquared() > sphereRadius)
+            if (vector.LengthSquared() > radiusSquared)
             {
                 return ContainmentType.Intersects;
             }
@@ -64,7 +64,7 @@ namespace GalmeRel
             y = sphere.Center.Y - box.Maximum.Y;
             z = sphere.Center.Z - box.Maximum.Z;
             vector = new Float3(x, y, z);
-            if (vector.LengthSquared() > sphereRadius)
+            if (vector.LengthSquared() > radiusSquared)
             {
                 return ContainmentType.Intersects;
             }
@@ -72,7 +72,7 @@ namespace GalmeRel
             y = sphere.Center.Y - box.Minimum.Y;
             z = sphere.Center.Z - box.Maximum.Z;
             vector = new Float3(x, y, z);
-            if (vector.LengthSquared() > sphereRadius)
+            if (vector.LengthSquared() > radiusSquared)
             {
                 return ContainmentType.Intersects;
             }
@@ -80,7 +80,7 @@ namespace GalmeRel
             y = sphere.Center.Y - box.Minimum.Y;
             z = sphere.Center.Z - box.Maximum.Z;
             vector = new Float3(x, y, z);
-            if (vector.LengthSquared() > sphereRadius)
+            if (vector.LengthSquared() > radiusSquared)
             {
                 return ContainmentType.Intersects;
             }
@@ -88,7 +88,7 @@ namespace GalmeRel
             y = sphere.Center.Y - box.Maximum.Y;
             z = sphere.Center.Z - box.Minimum.Z;
             vector = new Float3(x, y, z);
-            if (vector.LengthSquared() > sphereRadius)
+            if (vector.LengthSquared() > radiusSquared)
             {
                 return ContainmentType.Intersects;
             }
@@ -96,7 +96,7 @@ namespace GalmeRel
             y = sphere.Center.Y - box.Maximum.Y;
             z = sphere.Center.Z - box.Minimum.Z;
             vector = new Float3(x, y, z);
-            if (vector.LengthSquared() > sphereRadius)
+            if (vector.LengthSquared() > radiusSquared)
             {
                 return ContainmentType.Intersects;
             }
@@ -104,7 +104,7 @@ namespace GalmeRel
             y = sphere.Center.Y - box.Minimum.Y;
             z = sphere.Center.Z - box.Minimum.Z;
             vector = new Float3(x, y, z);
-            if (vector.LengthSquared() > sphereRadius)
+            if (vector.LengthSquared() > radiusSquared)
             {
                 return ContainmentType.Intersects;
             }
@@ -112,7 +112,7 @@ namespace GalmeRel
             y = sphere.Center.Y - box.Minimum.Y;
             z = sphere.Center.Z - box.Minimum.Z;
             vector = new Float3(x, y, z);
-            if (vector.LengthSquared() > sphereRadius)
+            if (vector.LengthSquared() > radiusSquared)
             {
                 return ContainmentType.Intersects;
             }
@@ -236,10 +236,10 @@ namespace GalmeRel
             Float3 vectorDelta = difference * (1f / length);
             // Along that direction the union spans -radius1 to length + radius2 from sphere1's
             // center; the result is centered on that span with half its length as radius.
-            float max = MathF.Min(-radius1, length - radius2);
-            float min = (MathF.Max(radius1, length + radius2) - max) * 0.5f;
-            result.Center = sphere1.Center + vectorDelta * (min + max);
-            result.Radius = min;
+            float nearEnd = MathF.Min(-radius1, length - radius2);
+            float radius = (MathF.Max(radius1, length + radius2) - nearEnd) * 0.5f;
+            result.Center = sphere1.Center + vectorDelta * (radius + nearEnd);
+            result.Radius = radius;
 
             return result;
         }

@@ -41,65 +41,59 @@ namespace GalmeRel {
 		/// of the first three columns, then normalized so Distance returns true distances.
 		/// </summary>
 		public static Frustum FromViewProjection (ref Float4x4 view, ref Float4x4 proj) {
-			Float4x4 f4;
-			Float4x4.Multiply (ref view, ref proj, out f4);
+			Float4x4 viewProjection;
+			Float4x4.Multiply (ref view, ref proj, out viewProjection);
 
 			// Fourth column minus first column gives the right plane, which goes into slot 0.
-			var num1 = f4.M14 - f4.M11;
-			var num2 = f4.M24 - f4.M21;
-			var num3 = f4.M34 - f4.M31;
-			var num4 = f4.M44 - f4.M41;
-			var plane1 = new Plane (num1, num2, num3, num4);
-			plane1.Normalize ();
+			var right = new Plane (viewProjection.M14 - viewProjection.M11,
+				viewProjection.M24 - viewProjection.M21,
+				viewProjection.M34 - viewProjection.M31,
+				viewProjection.M44 - viewProjection.M41);
+			right.Normalize ();
 
 			// Fourth column plus first column gives the left plane.
-			var num5 = f4.M14 + f4.M11;
-			var num6 = f4.M24 + f4.M21;
-			var num7 = f4.M34 + f4.M31;
-			var num8 = f4.M44 + f4.M41;
-			var plane2 = new Plane (num5, num6, num7, num8);
-			plane2.Normalize ();
+			var left = new Plane (viewProjection.M14 + viewProjection.M11,
+				viewProjection.M24 + viewProjection.M21,
+				viewProjection.M34 + viewProjection.M31,
+				viewProjection.M44 + viewProjection.M41);
+			left.Normalize ();
 
 			// Fourth column plus second column gives the bottom plane.
-			var num9 = f4.M14 + f4.M12;
-			var num10 = f4.M24 + f4.M22;
-			var num11 = f4.M34 + f4.M32;
-			var num12 = f4.M44 + f4.M42;
-			var plane3 = new Plane (num9, num10, num11, num12);
-			plane3.Normalize ();
+			var bottom = new Plane (viewProjection.M14 + viewProjection.M12,
+				viewProjection.M24 + viewProjection.M22,
+				viewProjection.M34 + viewProjection.M32,
+				viewProjection.M44 + viewProjection.M42);
+			bottom.Normalize ();
 
 			// Fourth column minus second column gives the top plane.
-			var num13 = f4.M14 - f4.M12;
-			var num14 = f4.M24 - f4.M22;
-			var num15 = f4.M34 - f4.M32;
-			var num16 = f4.M44 - f4.M42;
-			var plane4 = new Plane (num13, num14, num15, num16);
-			plane4.Normalize ();
+			var top = new Plane (viewProjection.M14 - viewProjection.M12,
+				viewProjection.M24 - viewProjection.M22,
+				viewProjection.M34 - viewProjection.M32,
+				viewProjection.M44 - viewProjection.M42);
+			top.Normalize ();
 
 			// Fourth column minus third column gives the far plane.
-			var num17 = f4.M14 - f4.M13;
-			var num18 = f4.M24 - f4.M23;
-			var num19 = f4.M34 - f4.M33;
-			var num20 = f4.M44 - f4.M43;
-			var plane5 = new Plane (num17, num18, num19, num20);
-			plane5.Normalize ();
+			var far = new Plane (viewProjection.M14 - viewProjection.M13,
+				viewProjection.M24 - viewProjection.M23,
+				viewProjection.M34 - viewProjection.M33,
+				viewProjection.M44 - viewProjection.M43);
+			far.Normalize ();
 
 			// Fourth column plus third column gives the near plane. This assumes the projection
 			// maps depth to the range -w..w; with a 0..w depth range this plane sits differently.
-			var num21 = f4.M14 + f4.M13;
-			var num22 = f4.M24 + f4.M23;
-			var num23 = f4.M34 + f4.M33;
-			var num24 = f4.M44 + f4.M43;
-			var plane6 = new Plane (num21, num22, num23, num24);
-			plane6.Normalize ();
+			var near = new Plane (viewProjection.M14 + viewProjection.M13,
+				viewProjection.M24 + viewProjection.M23,
+				viewProjection.M34 + viewProjection.M33,
+				viewProjection.M44 + viewProjection.M43);
+			near.Normalize ();
 
-			return new Frustum (ref plane1, ref plane2, ref plane3, ref plane4, ref plane5, ref plane6);
+			return new Frustum (ref right, ref left, ref bottom, ref top, ref far, ref near);
 		}
 
 		/// <summary>
 		/// Returns a copy of one of the planes of this structure.
 		/// </summary>
-		/// <param name="frustumPlane">One of the values of the <see cref="T:GalmeRel.Planes.FrustumPlane"/> enum.</param><returns>A copy of one of the planes of this structure.</returns>
+		/// <param name="frustumPlane">One of the values of the <see cref="T:VeltaZa.Math.FrustumPlane"/> enum.</param><returns>A copy of one of the planes of this structure.</returns>
 		public Plane GetPlane (FrustumPlane frustumPlane) {
 			// Relies on the FrustumPlane enum values matching the storage order; an out-of-range
 			// value throws IndexOutOfRangeException. Plane is a struct, so the caller gets a copy.
@@ -110,22 +104,22 @@ namespace GalmeRel {
 		/// Returns the relation between a <see cref="T:GalmeRel.Float3"/> (representing a point) and this Frustum.
 		/// </summary>
 		/// <returns>
-		/// <see cref="T:GalmeRel.ContainmentType.Disjoint"/> : If the 3D point is outside the Frustum. <see cref="T:GalmeRel.ContainmentType.Contains"/> : If the 3D vertex is inside the Frustum. <see cref="T:GalmeRel.ContainmentType.Intersects"/> : If the point is on the edge of the Frustum.
+		/// <see cref="T:VeltaZa.Math.ContainmentType.Disjoint"/> : If the 3D point is outside the Frustum. <see cref="T:VeltaZa.Math.ContainmentType.Contains"/> : If the 3D vertex is inside the Frustum. <see cref="T:VeltaZa.Math.ContainmentType.Intersects"/> : If the point is on the edge of the Frustum.
 		/// </returns>
 		/// <param name="point">The point to test.</param>
 		public ContainmentType Contains (Float3 point) {
 			// Counts the planes whose positive side holds the point. A point behind any plane is
 			// Disjoint, and one lying on a plane yields Intersects.
-			int num = 0;
-			for (int index = 0; index < 6; ++index) {
+			int insideCount = 0;
+			for (int index = 0; index < MAX_PLANES; ++index) {
 				float distance = this.m_planes [index].Distance (point);
 				if (distance < 0)
 					return ContainmentType.Disjoint;
 				if (distance > 0)
-					++num;
+					++insideCount;
 			}
-			switch (num) {
-			case 6:
+			switch (insideCount) {
+			case MAX_PLANES:
 				return ContainmentType.Contains;
 			default:
 				return ContainmentType.Intersects;
@@ -136,45 +130,45 @@ namespace GalmeRel {
 		/// Returns the relation between a <see cref="T:GalmeRel.BoundingSphere"/> and this Frustum.
 		/// </summary>
 		/// <returns>
-		/// <see cref="T:GalmeRel.ContainmentType.Disjoint"/> : If the BoundingSphere is outside the Frustum. <see cref="T:GalmeRel.ContainmentType.Contains"/> : If the BoundingSphere is inside the Frustum. <see cref="T:GalmeRel.ContainmentType.Intersects"/> : If the BoundingSphere is on the edge of the Frustum.
+		/// <see cref="T:VeltaZa.Math.ContainmentType.Disjoint"/> : If the BoundingSphere is outside the Frustum. <see cref="T:VeltaZa.Math.ContainmentType.Contains"/> : If the BoundingSphere is inside the Frustum. <see cref="T:VeltaZa.Math.ContainmentType.Intersects"/> : If the BoundingSphere is on the edge of the Frustum.
 		/// </returns>
 		/// <param name="bs">The BoundingSphere to test.</param>
 		public ContainmentType Contains (BoundingSphere bs) {
-			var num = 0;
-			for (int index = 0; index < 6; ++index) {
-				float num2 = this.m_planes [index].Distance (bs.Center);
+			var insideCount = 0;
+			for (int index = 0; index < MAX_PLANES; ++index) {
+				float distance = this.m_planes [index].Distance (bs.Center);
 				// If the center lies at least one radius behind any plane, the whole sphere is
 				// outside. Touching exactly at the boundary counts as Disjoint.
-				if (num2 <= -bs.Radius)
+				if (distance <= -bs.Radius)
 					return ContainmentType.Disjoint;
 				// The sphere is fully inside a plane only when its center is at least one radius
 				// in front of it.
-				if (num2 >= bs.Radius)
-					++num;
+				if (distance >= bs.Radius)
+					++insideCount;
 			}
-			if (num != 6)
+			if (insideCount != MAX_PLANES)
 				return ContainmentType.Intersects;
 			return ContainmentType.Contains;
 		}
 
 		/// <summary>
-		/// Returns the relation between a <see cref="T:GalmeRel.BoundingBox"/> and this Frustum.
+		/// Returns the relation between a <see cref="T:GalmeRel.BoundingBoxN`1"/> and this Frustum.
 		/// </summary>
 		/// <returns>
-		/// <see cref="T:GalmeRel.ContainmentType.Disjoint"/> : If the BoundingBox is outside the Frustum. <see cref="T:GalmeRel.ContainmentType.Contains"/> : If the BoundingBox is inside the Frustum. <see cref="T:GalmeRel.ContainmentType.Intersects"/> : If the BoundingBox is on the edge of the Frustum.
+		/// <see cref="T:VeltaZa.Math.ContainmentType.Disjoint"/> : If the BoundingBox is outside the Frustum. <see cref="T:VeltaZa.Math.ContainmentType.Contains"/> : If the BoundingBox is inside the Frustum. <see cref="T:VeltaZa.Math.ContainmentType.Intersects"/> : If the BoundingBox is on the edge of the Frustum.
 		/// </returns>
 		/// <param name="bb">The BoundingBox to test.</param>
 		public ContainmentType Contains (BoundingBoxN<Float3> bb) {
 			// Every corner of the box is tested.
-			int num = 0;
+			int insideCount = 0;
 			Float3[] corners = bb.GetCorners ();
 			for (int index = 0; index < corners.Length; ++index) {
 				float[] backDistances;
 				if (this.IsPointInside (corners [index], out backDistances)) {
-					++num;
+					++insideCount;
 				}
 			}
-			if (num == corners.Length)
+			if (insideCount == corners.Length)
 				return ContainmentType.Contains;
 			// Reports Disjoint when every corner lies behind one and the same plane.
 			return this.AreBehindOnePlane (corners) ? ContainmentType.Disjoint : ContainmentType.Intersects;
@@ -188,7 +182,7 @@ namespace GalmeRel {
 		/// </returns>
 		/// <param name="bs">The BoundingSphere object to test.</param>
 		public bool Intersects (BoundingSphere bs) {
-			for (int index = 0; index < 6; ++index) {
+			for (int index = 0; index < MAX_PLANES; ++index) {
 				if (this.m_planes [index].Distance (bs.Center) <= -bs.Radius)
 					return false;
 			}
@@ -205,24 +199,24 @@ namespace GalmeRel {
 		public bool Intersects (BoundingBoxN<Float3> bb) {
 			// A hit on the box center alone is enough to return true, even when no tested corner
 			// is inside.
-			bool flag = false;
+			bool intersects = false;
 			Float3[] corners = bb.GetCorners ();
 			float[] backDistances;
 			if (this.IsPointInside (bb.GetCenter (), out backDistances)) {
-				flag = true;
+				intersects = true;
 			}
 			for (int index = 0; index < corners.Length; ++index) {
 				float[] dist;
 				if (this.IsPointInside (corners [index], out dist)) {
-					flag = true;
+					intersects = true;
 					break;
 				}
 			}
 			// With no point inside, the box is out only when every corner lies behind one and the
 			// same plane.
-			if (!flag)
-				flag = !this.AreBehindOnePlane (corners);
-			return flag;
+			if (!intersects)
+				intersects = !this.AreBehindOnePlane (corners);
+			return intersects;
 		}
 
 		/// <summary>
@@ -276,19 +270,16 @@ namespace GalmeRel {
 			// array, copies of this Frustum made by plain assignment also see the change. Use
 			// Clone to get an independent copy.
 			Float3[] corners = bb.GetCorners ();
-			// The local names are swapped relative to storage (slot 0 holds right, slot 2 holds
-			// bottom). Each pair is passed in together and written back to the same slots it came
-			// from.
-			Plane newLeft 	= this.m_planes [0];
-			Plane newRight 	= this.m_planes [1];
-			Plane newTop 	= this.m_planes [2];
-			Plane newBottom = this.m_planes [3];
-			Plane.AdjacentIsoscelesPlanes (corners, newLeft, newRight, out newLeft, out newRight);
-			Plane.AdjacentIsoscelesPlanes (corners, newTop, newBottom, out newTop, out newBottom);
-			this.m_planes [0] = newLeft;
-			this.m_planes [1] = newRight;
-			this.m_planes [2] = newTop;
-			this.m_planes [3] = newBottom;
+			Plane newRight 	= this.m_planes [0];
+			Plane newLeft 	= this.m_planes [1];
+			Plane newBottom = this.m_planes [2];
+			Plane newTop 	= this.m_planes [3];
+			Plane.AdjacentIsoscelesPlanes (corners, newRight, newLeft, out newRight, out newLeft);
+			Plane.AdjacentIsoscelesPlanes (corners, newBottom, newTop, out newBottom, out newTop);
+			this.m_planes [0] = newRight;
+			this.m_planes [1] = newLeft;
+			this.m_planes [2] = newBottom;
+			this.m_planes [3] = newTop;
 		}
 
 		/// <summary>

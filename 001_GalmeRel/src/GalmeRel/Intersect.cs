@@ -10,7 +10,7 @@ namespace GalmeRel {
 	/// </summary>
 	public static class Intersect {
 		/// <summary>
-		/// Determines whether the <see cref="T:GalmeRel.BoundingBox"/> and the <see cref="T:GalmeRel.BoundingSphere"/> intersect.
+		/// Determines whether the <see cref="T:GalmeRel.BoundingBoxN`1"/> and the <see cref="T:GalmeRel.BoundingSphere"/> intersect.
 		/// </summary>
 		/// <returns>
 		/// Whether the two volumes intersect.
@@ -19,20 +19,20 @@ namespace GalmeRel {
 		public static bool Intersects (BoundingBoxN<Float3> box, BoundingSphere sphere) {
 			Float3 minimum = box.Minimum;
 			Float3 maximum = box.Maximum;
-			Float3 result;
+			Float3 nearestPoint;
 			// Clamping the center to the box gives the box point nearest to the sphere. They
 			// overlap when that point is within one radius of the center, so a sphere that just
 			// touches the box counts as a hit.
-			Float3.Clamp (ref sphere.Center, ref minimum, ref maximum, out result);
-			var num1 = sphere.Center.X - result.X;
-			var num2 = sphere.Center.Y - result.Y;
-			var num3 = sphere.Center.Z - result.Z;
-			var num4 = num1*num1 + num2*num2 + num3*num3;
-			return num4 <= sphere.Radius*sphere.Radius;
+			Float3.Clamp (ref sphere.Center, ref minimum, ref maximum, out nearestPoint);
+			var dX = sphere.Center.X - nearestPoint.X;
+			var dY = sphere.Center.Y - nearestPoint.Y;
+			var dZ = sphere.Center.Z - nearestPoint.Z;
+			var distanceSquared = dX*dX + dY*dY + dZ*dZ;
+			return distanceSquared <= sphere.Radius*sphere.Radius;
 		}
 
 		/// <summary>
-		/// Determines whether a <see cref="T:GalmeRel.Ray{TVector}"/> intersects a <see cref="T:GalmeRel.Shapes2.BoundingBoxN`1"/>.
+		/// Determines whether a <see cref="T:GalmeRel.Shapes2.Ray{TVector}"/> intersects a <see cref="T:GalmeRel.BoundingBoxN`1"/>.
 		/// </summary>
 		/// <returns>
 		/// Whether the two objects intersect.
@@ -82,7 +82,7 @@ namespace GalmeRel {
 		}
 
 		/// <summary>
-		/// Determines whether a <see cref="T:GalmeRel.Ray{Float3}"/> intersects a <see cref="T:GalmeRel.BoundingSphere"/>.
+		/// Determines whether a <see cref="T:GalmeRel.Shapes2.Ray{Float3}"/> intersects a <see cref="T:GalmeRel.BoundingSphere"/>.
 		/// </summary>
 		/// <returns>
 		/// Whether the two objects intersect.
@@ -105,25 +105,25 @@ namespace GalmeRel {
 			// are measured in world units.
 			ray = new Ray<Float3>(ray.Origin, ray.Direction.Normalize());
 
-			var result = dX*ray.Direction.X + dY*ray.Direction.Y + dZ*ray.Direction.Z;
+			var projection = dX*ray.Direction.X + dY*ray.Direction.Y + dZ*ray.Direction.Z;
 			// The center lies behind the origin. The origin is already known to be outside, so the
 			// ray cannot reach the sphere.
-			if (result < 0f) {
+			if (projection < 0f) {
 				distance = 0f;
 				return false;
 			}
 
 			// Squared distance from the center to the ray line, by Pythagoras. For example, a
 			// center 5 away with a projection of 3 leaves 16, which a radius of 4 just touches.
-			var result2 = distanceSquared - result*result;
-			if (result2 > radiusSquared) {
+			var offsetSquared = distanceSquared - projection*projection;
+			if (offsetSquared > radiusSquared) {
 				distance = 0f;
 				return false;
 			}
 
 			// The first hit lies half a chord before the closest approach. With a projection of 5,
 			// radius 3 and offset 0, the distance is 5 - 3 = 2.
-			distance = result - MathF.Sqrt(radiusSquared - result2);
+			distance = projection - MathF.Sqrt(radiusSquared - offsetSquared);
 			return true;
 		}
 
@@ -135,12 +135,12 @@ namespace GalmeRel {
 		/// </returns>
 		/// <param name="sphere1">First sphere to test.</param><param name="sphere2">Second sphere to test.</param>
 		public static bool Intersects (BoundingSphere sphere1, BoundingSphere sphere2) {
-			var num1 = Float3.DistanceSquared (sphere1.Center, sphere2.Center);
+			var centersDistanceSquared = Float3.DistanceSquared (sphere1.Center, sphere2.Center);
 			var radius1 = sphere1.Radius;
 			var radius2 = sphere2.Radius;
 			// The left side expands to (r1 + r2)^2, which avoids a square root. Spheres that
 			// exactly touch are reported as not intersecting.
-			if (radius1*radius1 + 2f*radius1*radius2 + radius2*radius2 <= num1) {
+			if (radius1*radius1 + 2f*radius1*radius2 + radius2*radius2 <= centersDistanceSquared) {
 				return false;
 			}
 
@@ -148,7 +148,7 @@ namespace GalmeRel {
 		}
 
 		/// <summary>
-		/// Determines whether a <see cref="T:GalmeRel.Ray{Float3}"/> intersects a <see cref="T:GalmeRel.Float3"/> triangle.
+		/// Determines whether a <see cref="T:GalmeRel.Shapes2.Ray{Float3}"/> intersects a <see cref="T:GalmeRel.Float3"/> triangle.
 		/// </summary>
 		/// <returns>
 		/// Whether the two objects intersect.
@@ -189,7 +189,7 @@ namespace GalmeRel {
 		}
 
 		/// <summary>
-		/// Determines whether a <see cref="T:GalmeRel.Ray{Float3}"/> intersects a <see cref="T:GalmeRel.Planes.Plane"/>.
+		/// Determines whether a <see cref="T:GalmeRel.Shapes2.Ray{Float3}"/> intersects a <see cref="T:GalmeRel.Planes.Plane"/>.
 		/// </summary>
 		/// <returns>
 		/// Whether the two objects intersects.
@@ -197,26 +197,26 @@ namespace GalmeRel {
 		/// <param name="ray">The ray to test.</param><param name="plane">The plane to test. This plane must be normalized.</param><param name="distance">When the method completes, contains the distance of the intersection, or 0 if there was no intersection.</param>
 		public static bool Intersects (Ray<Float3> ray, Plane plane, out float distance) {
 			ray = new Ray<Float3>(ray.Origin, ray.Direction.Normalize());
-			var num1 = plane.Normal.X*ray.Direction.X + plane.Normal.Y*ray.Direction.Y + plane.Normal.Z*ray.Direction.Z;
+			var directionDotNormal = plane.Normal.X*ray.Direction.X + plane.Normal.Y*ray.Direction.Y + plane.Normal.Z*ray.Direction.Z;
 			// A ray nearly parallel to the plane is treated as a miss, even when it lies in the
 			// plane.
-			if (System.Math.Abs(num1) < 1e-06f) {
+			if (System.Math.Abs(directionDotNormal) < 1e-06f) {
 				distance = 0.0f;
 				return false;
 			}
-			var num2 = plane.Normal.X*ray.Origin.X + plane.Normal.Y*ray.Origin.Y + plane.Normal.Z*ray.Origin.Z;
+			var originDotNormal = plane.Normal.X*ray.Origin.X + plane.Normal.Y*ray.Origin.Y + plane.Normal.Z*ray.Origin.Z;
 			// Solves dot(n, origin + t*dir) + D = 0 for t.
-			var num3 = (-plane.D - num2)/num1;
-			if (num3 < 0f) {
+			var t = (-plane.D - originDotNormal)/directionDotNormal;
+			if (t < 0f) {
 				// Small negative values from rounding are clamped to 0, so an origin on the plane
 				// still counts as a hit.
-				if (num3 < -1e-06f) {
+				if (t < -1e-06f) {
 					distance = 0.0f;
 					return false;
 				}
-				num3 = 0.0f;
+				t = 0.0f;
 			}
-			distance = num3;
+			distance = t;
 			return true;
 		}
 	}

@@ -8,25 +8,25 @@ using GalmeRel.Shapes2;
 namespace GalmeRel {
 	public static class LineExtensions {
 		[Pure]
-		public static Float2 GetIntersection(this LineN<Float2> _this, LineN<Float2> other, float epsilon = 1e-06f) {
+		public static Float2 GetIntersection(this LineN<Float2> line, LineN<Float2> other, float epsilon = LineN.ParallelLinesTestEpsilon) {
 			Float2 intersection;
-			if (!TryGetIntersection(_this, other, out intersection, epsilon)) {
+			if (!TryGetIntersection(line, other, out intersection, epsilon)) {
 				throw new UnknownAlgorithmProblemException();
 			}
 			return intersection;
 		}
 
-		public static bool TryGetIntersection(this LineN<Float2> _this, LineN<Float2> other, out Float2 intersection, float epsilon = 1e-06f) {
+		public static bool TryGetIntersection(this LineN<Float2> line, LineN<Float2> other, out Float2 intersection, float epsilon = LineN.ParallelLinesTestEpsilon) {
 			// Based on http://webdocs.cs.ualberta.ca/~graphics/books/GraphicsGems/gemsii/xlines.c
 
 			intersection = default(Float2);
 			// Parallel lines, including coincident ones, report no intersection.
-			if (_this.IsParallelTo(other, epsilon)) {
+			if (line.IsParallelTo(other, epsilon)) {
 				return false;
 			}
 
 			float a, b, c;
-			_this.GetABCForm(out a, out b, out c);
+			line.GetABCForm(out a, out b, out c);
 			float a1, b1, c1;
 			other.GetABCForm(out a1, out b1, out c1);
 
@@ -126,7 +126,7 @@ namespace GalmeRel {
 		}
 
 		[Pure]
-		public static float GetIntercept(this LineN<Float2> line) {
+		public static float GetAngle(this LineN<Float2> line) {
 			return line.Direction.GetPolarAngle();
 		}
 

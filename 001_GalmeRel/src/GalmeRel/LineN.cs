@@ -23,8 +23,7 @@ namespace GalmeRel {
 			if (MathF.EpsilonEquals(angle, (float) Math.PI, ParallelLinesTestEpsilon)) {
 				unitary = new Float2(-1f, 0f);
 			}
-			var offset = point;
-			return new LineN<Float2>(offset, unitary);
+			return new LineN<Float2>(point, unitary);
 		}
 
 		public static LineN<T> FromPoints<T> (T point1, T point2) where T : IVector<T>, IEpsilonEquatable<T, float> {

@@ -29,14 +29,14 @@ namespace GalmeRel {
 		}
 
 		public Float2 GetNearestPointOnLineSegment(Float2 point) {
-			var start = End - Start;
+			var direction = End - Start;
 			// The projection fraction is clamped to [0,1]. A zero-length segment gives its single
 			// point, as in SquaredDistanceTo.
 			var l2 = Start.DistanceToSquared (End);
 			if ( l2 == 0 ) return Start;
-			var part = Float2.Dot(point - Start, start) / l2;
+			var part = Float2.Dot(point - Start, direction) / l2;
 			part = MathF.Saturate(part);
-			return Start + (part*start);
+			return Start + (part*direction);
 		}
 		private float SquaredDistanceTo(Float2 a)
 		{

@@ -8,14 +8,14 @@ namespace GalmeRel
     public static class TriangleTessellator
     {
         /// <summary>
-        /// Splits every triangle until each edge is at most about maxLenth long (10% slack) and
+        /// Splits every triangle until each edge is at most about maxLength long (10% slack) and
         /// returns the new index, vertex, normal, texture and edge-flag arrays. Normals, texture
         /// coordinates and edge flags are optional: a null input gives a null output. Indexes are
         /// read three at a time, so a length that is not a multiple of three overruns the array.
         /// </summary>
-        public static void Tessellate(float maxLenth, ushort[] inIndexes, Float3[] inVertices, Float3[] inNormals, Float2[] inTexCoords, TriangularMeshEdgeKind[] inMeshEdges, out int[] outIndexes, out Float3[] outVertexes, out Float3[] outNormals, out Float2[] outTexCoords, out TriangularMeshEdgeKind[] outMeshEdges)
+        public static void Tessellate(float maxLength, ushort[] inIndexes, Float3[] inVertices, Float3[] inNormals, Float2[] inTexCoords, TriangularMeshEdgeKind[] inMeshEdges, out int[] outIndexes, out Float3[] outVertexes, out Float3[] outNormals, out Float2[] outTexCoords, out TriangularMeshEdgeKind[] outMeshEdges)
         {
-            var data = new TessellationData(maxLenth, inVertices, inNormals, inTexCoords);
+            var data = new TessellationData(maxLength, inVertices, inNormals, inTexCoords);
             for (int i = 0; i < inIndexes.Length; i += 3)
             {
                 var kind = default(TriangularMeshEdgeKind?);
@@ -41,9 +41,9 @@ namespace GalmeRel
         /// Same as the ushort overload but with int indexes, so meshes above 65535 vertices can be
         /// split.
         /// </summary>
-        public static void Tessellate(float maxLenth, int[] inIndexes, Float3[] inVertices, Float3[] inNormals, Float2[] inTexCoords, TriangularMeshEdgeKind[] inMeshEdges, out int[] outIndexes, out Float3[] outVertexes, out Float3[] outNormals, out Float2[] outTexCoords, out TriangularMeshEdgeKind[] outMeshEdges)
+        public static void Tessellate(float maxLength, int[] inIndexes, Float3[] inVertices, Float3[] inNormals, Float2[] inTexCoords, TriangularMeshEdgeKind[] inMeshEdges, out int[] outIndexes, out Float3[] outVertexes, out Float3[] outNormals, out Float2[] outTexCoords, out TriangularMeshEdgeKind[] outMeshEdges)
         {
-            var data = new TessellationData(maxLenth, inVertices, inNormals, inTexCoords);
+            var data = new TessellationData(maxLength, inVertices, inNormals, inTexCoords);
             for (int i = 0; i < inIndexes.Length; i += 3)
             {
                 var kind = default(TriangularMeshEdgeKind?);
@@ -82,9 +82,9 @@ namespace GalmeRel
                 var nb = normals[b];
                 // The average of two unit normals is shorter than one (zero for opposite normals),
                 // hence the renormalize.
-                var naMnbDs = ((na + nb) / 2).Normalize();
+                var averageNormal = ((na + nb) / 2).Normalize();
 
-                normals.Add(naMnbDs);
+                normals.Add(averageNormal);
             }
 
             var texCoords = data.TexCoords;
@@ -132,19 +132,19 @@ namespace GalmeRel
                 result[i] = count + i - 1;
             }
             result[exp] = b;
-            var oS = (vb - va) / exp;
+            var vertexStep = (vb - va) / exp;
             for (var i = 1; i < exp; i++)
             {
-                vertexes.Add(va + oS * i);
+                vertexes.Add(va + vertexStep * i);
             }
             if (normals != null)
             {
                 var na = normals[a];
                 var nb = normals[b];
-                var nS = (nb - na) / exp;
+                var normalStep = (nb - na) / exp;
                 for (var i = 1; i < exp; i++)
                 {
-                    var normal = (na + nS * i).Normalize();
+                    var normal = (na + normalStep * i).Normalize();
                     normals.Add(normal);
                 }
             }
@@ -152,10 +152,10 @@ namespace GalmeRel
             {
                 var ta = texCoords[a];
                 var tb = texCoords[b];
-                var tS = (tb - ta) / exp;
+                var texCoordStep = (tb - ta) / exp;
                 for (var i = 1; i < exp; i++)
                 {
-                    texCoords.Add(ta + tS * i);
+                    texCoords.Add(ta + texCoordStep * i);
                 }
             }
 
@@ -273,7 +273,7 @@ namespace GalmeRel
                     }
                     break;
                 case 3:
-                    TriangleTreeEdges(a, b, c, ea, ref data);
+                    TriangleThreeEdges(a, b, c, ea, ref data);
                     break;
             }
         }
@@ -286,7 +286,7 @@ namespace GalmeRel
         /// <param name="c">Index of third vertex of triangle.</param>
         /// <param name="ea">Mesh edge kind of triangle.</param>
         /// <param name="data">Data.</param>
-        private static void TriangleTreeEdges(int a, int b, int c, TriangularMeshEdgeKind? ea, [NotNull] ref TessellationData data)
+        private static void TriangleThreeEdges(int a, int b, int c, TriangularMeshEdgeKind? ea, [NotNull] ref TessellationData data)
         {
             // Each of the three midpoints is a new vertex, even when a neighbouring triangle
             // splits the same edge.
@@ -377,8 +377,8 @@ namespace GalmeRel
                     // This checks against the limit without slack, so a gap just shorter than it
                     // gets a quad of four triangles around a new midpoint. With one chain run out,
                     // the rest goes to TessellateTriangle below.
-                    bool length = i < lsb.Length && j < lsa.Length && Float3.DistanceSquared(vertices[lsb[i]], vertices[lsa[j]]) < data.MaxLengthSqr;
-                    if (length)
+                    bool closingSideShort = i < lsb.Length && j < lsa.Length && Float3.DistanceSquared(vertices[lsb[i]], vertices[lsa[j]]) < data.MaxLengthSqr;
+                    if (closingSideShort)
                     {
                         var mId = LongestTriangleEdgeMedium(lsb[i], lsa[j - 1], ref data);
 
@@ -386,13 +386,13 @@ namespace GalmeRel
                         if (ea.HasValue)
                             LongestTriangleEdgeMedium(ea.Value, j + 1 >= lsa.Length && i + 1 >= lsb.Length, out e00, out e01, out e02, out e03);
 
-                        TessellatePrimitive(mId, lsb[i - 1], lsa[j - 1], ea.HasValue ? (TriangularMeshEdgeKind?)(e00) : (TriangularMeshEdgeKind?)null, ref data);
+                        TessellatePrimitive(mId, lsb[i - 1], lsa[j - 1], ea.HasValue ? (TriangularMeshEdgeKind?)e00 : null, ref data);
 
-                        TessellatePrimitive(mId, lsb[i], lsb[i - 1], ea.HasValue ? (TriangularMeshEdgeKind?)(e03) : (TriangularMeshEdgeKind?)null, ref data);
+                        TessellatePrimitive(mId, lsb[i], lsb[i - 1], ea.HasValue ? (TriangularMeshEdgeKind?)e03 : null, ref data);
 
-                        TessellatePrimitive(lsa[j], mId, lsa[j - 1], ea.HasValue ? (TriangularMeshEdgeKind?)(e02) : (TriangularMeshEdgeKind?)null, ref data);
+                        TessellatePrimitive(lsa[j], mId, lsa[j - 1], ea.HasValue ? (TriangularMeshEdgeKind?)e02 : null, ref data);
 
-                        TessellatePrimitive(lsa[j], lsb[i], mId, ea.HasValue ? (TriangularMeshEdgeKind?)(e01) : (TriangularMeshEdgeKind?)null, ref data);
+                        TessellatePrimitive(lsa[j], lsb[i], mId, ea.HasValue ? (TriangularMeshEdgeKind?)e01 : null, ref data);
 
 
                         i++;
@@ -474,12 +474,12 @@ namespace GalmeRel
 
         private static TriangularMeshEdgeKind LongestTriangleEdgeMedium(TriangularMeshEdgeKind source, bool width)
         {
-            return (TriangularMeshEdgeKind)(((int)source & 16) | (width ? (int)source & 8 : ((int)source & 32) >> 5));
+            return (TriangularMeshEdgeKind)((int)(source & TriangularMeshEdgeKind.Side2) | (width ? (int)(source & TriangularMeshEdgeKind.Side1) : (int)(source & TriangularMeshEdgeKind.Side3) >> 5));
         }
 
         private static TriangularMeshEdgeKind LongestTriangleEdgeMedium(TriangularMeshEdgeKind source, bool v, bool h)
         {
-            return (TriangularMeshEdgeKind)(((int)source & 32) | (h ? (int)source & 8 : ((int)source & 16) >> (v ? 3 : 2)));
+            return (TriangularMeshEdgeKind)((int)(source & TriangularMeshEdgeKind.Side3) | (h ? (int)(source & TriangularMeshEdgeKind.Side1) : (int)(source & TriangularMeshEdgeKind.Side2) >> (v ? 3 : 2)));
         }
 
         private static void LongestTriangleEdgeMedium(TriangularMeshEdgeKind source, out TriangularMeshEdgeKind em0, out TriangularMeshEdgeKind em1, out TriangularMeshEdgeKind em2, out TriangularMeshEdgeKind em3)
@@ -493,7 +493,7 @@ namespace GalmeRel
         private static void LongestTriangleEdgeMedium(TriangularMeshEdgeKind source, bool isFirstEdgeLongerThanTwoHalf, out TriangularMeshEdgeKind em0, out TriangularMeshEdgeKind em1, out TriangularMeshEdgeKind em2, out TriangularMeshEdgeKind em3)
         {
             em0 = (TriangularMeshEdgeKind)((int)(source & (TriangularMeshEdgeKind.Side2 | TriangularMeshEdgeKind.Side3)) >> 3);
-            em1 = (TriangularMeshEdgeKind)((((int)source & 16) >> 3) | (((int)source & 32) >> 5) | (isFirstEdgeLongerThanTwoHalf ? 8 : 0));
+            em1 = (TriangularMeshEdgeKind)(((int)(source & TriangularMeshEdgeKind.Side2) >> 3) | ((int)(source & TriangularMeshEdgeKind.Side3) >> 5) | (isFirstEdgeLongerThanTwoHalf ? (int)TriangularMeshEdgeKind.Side1 : 0));
             em2 = source & TriangularMeshEdgeKind.Side3;
             em3 = source & TriangularMeshEdgeKind.Side2;
         }

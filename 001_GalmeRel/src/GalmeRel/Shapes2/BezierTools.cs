@@ -73,8 +73,7 @@ namespace GalmeRel.Shapes2
 				var point1 = bezier1.CalculatePoint(t1);
 				if (!point1.EpsilonEquals(bezier2.CalculatePoint(t2), epsilon))
 				{
-					var point2 = bezier1.CalculatePoint(t1);
-					if (point2.EpsilonEquals(bezier2.CalculatePoint(lastT2), epsilon))
+					if (point1.EpsilonEquals(bezier2.CalculatePoint(lastT2), epsilon))
 						t2 = lastT2;
 					else if (bezier1.CalculatePoint(lastT1).EpsilonEquals(bezier2.CalculatePoint(t2), epsilon))
 						t1 = lastT1;
@@ -339,25 +338,25 @@ namespace GalmeRel.Shapes2
 			if (depth > MaxDepth)
 				MaxDepth = depth;
 
-			var stack = new Queue<IntersectionFindParameters<TVector>>();
+			var queue = new Queue<IntersectionFindParameters<TVector>>();
 			var intersections = new List<Tuple<float, float>>();
-			stack.Enqueue(new IntersectionFindParameters<TVector>
+			queue.Enqueue(new IntersectionFindParameters<TVector>
 			{
 				bezier1 = bezier1,
 				bezier2 = bezier2,
 				t1 = t1,
 				t2 = t2
 			});
-			while (stack.Count != 0)
+			while (queue.Count != 0)
 			{
 				// Bounds the queue so that tangent or overlapping curves, which never stop
 				// producing overlapping pairs, raise an error that can reproduce the case.
-				if (stack.Count > 20000)
+				if (queue.Count > 20000)
 				{
 					throw new FindBeziersIntersectionException<TVector>(epsilon, bezier1, bezier2);
 				}
 
-				var parameters = stack.Dequeue();
+				var parameters = queue.Dequeue();
 				var b1 = parameters.bezier1;
 				var b2 = parameters.bezier2;
 				var t1_ = parameters.t1;
@@ -396,7 +395,7 @@ namespace GalmeRel.Shapes2
 						var t1_2 = new Range<float>(Math.Lerp(t1_.Min, t1_.Max, (k - i)), t1_.Max);
 						var t2_1 = new Range<float>(t2_.Min, Math.Lerp(t2_.Min, t2_.Max, (k + i0)));
 						var t2_2 = new Range<float>(Math.Lerp(t2_.Min, t2_.Max, (k - i0)), t2_.Max);
-						stack.Enqueue(new IntersectionFindParameters<TVector>
+						queue.Enqueue(new IntersectionFindParameters<TVector>
 						{
 							bezier1 = dived.Item1,
 							bezier2 = dived2.Item1,
@@ -404,7 +403,7 @@ namespace GalmeRel.Shapes2
 							t2 = t2_1
 						});
 
-						stack.Enqueue(new IntersectionFindParameters<TVector>
+						queue.Enqueue(new IntersectionFindParameters<TVector>
 						{
 							bezier1 = dived.Item1,
 							bezier2 = dived2.Item2,
@@ -412,7 +411,7 @@ namespace GalmeRel.Shapes2
 							t2 = t2_2
 						});
 
-						stack.Enqueue(new IntersectionFindParameters<TVector>
+						queue.Enqueue(new IntersectionFindParameters<TVector>
 						{
 							bezier1 = dived.Item2,
 							bezier2 = dived2.Item1,
@@ -420,7 +419,7 @@ namespace GalmeRel.Shapes2
 							t2 = t2_1
 						});
 
-						stack.Enqueue(new IntersectionFindParameters<TVector>
+						queue.Enqueue(new IntersectionFindParameters<TVector>
 						{
 							bezier1 = dived.Item2,
 							bezier2 = dived2.Item2,
@@ -480,9 +479,9 @@ namespace GalmeRel.Shapes2
 			public readonly IBezier<TVector> Bezier;
 			public readonly float T;
 
-			public RayIntersection(float x, IBezier<TVector> bezier)
+			public RayIntersection(float t, IBezier<TVector> bezier)
 			{
-				T = x;
+				T = t;
 				Bezier = bezier;
 			}
 
@@ -497,43 +496,43 @@ namespace GalmeRel.Shapes2
 		/// when neither improves, and never stepping outside [0, 1].
 		/// </summary>
 		private static LutEntry<TVector> RefineNearestPoint<TVector>(IBezier<TVector> bezier, TVector point, float knownT,
-			float result, float step, float epsilon) where TVector : IVector<TVector>
+			float bestDistance, float step, float epsilon) where TVector : IVector<TVector>
 		{
 			while (true)
 			{
-				var s = knownT - step;
-				var b = knownT + step;
+				var lowerT = knownT - step;
+				var upperT = knownT + step;
 
-				var t1 = bezier.CalculatePoint(s);
-				var t2 = bezier.CalculatePoint(b);
+				var lowerPoint = bezier.CalculatePoint(lowerT);
+				var upperPoint = bezier.CalculatePoint(upperT);
 
-				var t1r = point.DistanceToSquared(t1);
-				var t2r = point.DistanceToSquared(t2);
+				var lowerDistance = point.DistanceToSquared(lowerPoint);
+				var upperDistance = point.DistanceToSquared(upperPoint);
 
 				// Stops only once the step is below the tolerance and a neighbour's distance is
 				// within tolerance of the best found.
 				if (step < epsilon)
 				{
-					if (Math.EpsilonEquals(t1r, result, epsilon) || Math.EpsilonEquals(t2r, result, epsilon))
+					if (Math.EpsilonEquals(lowerDistance, bestDistance, epsilon) || Math.EpsilonEquals(upperDistance, bestDistance, epsilon))
 					{
 						return new LutEntry<TVector>
 						{
-							Distance = result,
+							Distance = bestDistance,
 							Point = bezier.CalculatePoint(knownT),
 							T = knownT
 						};
 					}
 				}
 
-				if (s >= 0f && t1r < result)
+				if (lowerT >= 0f && lowerDistance < bestDistance)
 				{
-					knownT = s;
-					result = t1r;
+					knownT = lowerT;
+					bestDistance = lowerDistance;
 				}
-				else if (b <= 1f && t2r < result)
+				else if (upperT <= 1f && upperDistance < bestDistance)
 				{
-					knownT = b;
-					result = t2r;
+					knownT = upperT;
+					bestDistance = upperDistance;
 				}
 				else
 				{

@@ -231,15 +231,15 @@ namespace VeltaZa.Math {
         /// <param name="bb">The bb.</param>
         public void Narrow(BoundingBox bb) {
             Float3[] corners = bb.GetCorners();
-            Plane nleft, rright, ttop, btop;
+            Plane newLeft, newRight, newTop, newBottom;
             //construct new left and right planes
-            Plane.AdjacentIsoscelesPlanes(corners, m_planes[0], m_planes[1], out rright, out nleft);
+            Plane.AdjacentIsoscelesPlanes(corners, m_planes[0], m_planes[1], out newRight, out newLeft);
             //construct new top and bottom planes
-            Plane.AdjacentIsoscelesPlanes(corners, m_planes[2], m_planes[3], out btop, out ttop);
+            Plane.AdjacentIsoscelesPlanes(corners, m_planes[2], m_planes[3], out newBottom, out newTop);
             //update frustum planes
-            m_planes[0] = rright; m_planes[1] = nleft;
+            m_planes[0] = newRight; m_planes[1] = newLeft;
             // Writes into the shared array in place; near and far planes are left unchanged.
-            m_planes[2] = btop; m_planes[3] = ttop;
+            m_planes[2] = newBottom; m_planes[3] = newTop;
         }
     }
 }
