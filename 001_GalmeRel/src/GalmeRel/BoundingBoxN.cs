@@ -36,16 +36,15 @@ namespace GalmeRel
         public static BoundingBoxN<T> FromPoints<T>(IEnumerable<T> points) where T : IVector<T>
         {
             // Seeds with a zero-size box at the first point, then grows it per point; an empty
-            // sequence throws InvalidOperationException from Aggregate.
-            return points.Aggregate(float2 => new BoundingBoxN<T>(float2, float2), (rect, float2) => rect.Combine(float2));
+            // sequence gives the default box, as Alpha's Aggregate does.
+            return points.Aggregate(point => new BoundingBoxN<T>(point, point), (box, point) => box.Combine(point));
         }
 
         [Pure]
         public static BoundingBoxN<T> FromPoints<T>(params T[] points) where T : IVector<T>
         {
-            // Same fold as the enumerable overload; passing no points throws
-            // InvalidOperationException.
-            return points.Aggregate(float2 => new BoundingBoxN<T>(float2, float2), (rect, float2) => rect.Combine(float2));
+            // Same fold as the enumerable overload; passing no points gives the default box.
+            return points.Aggregate(point => new BoundingBoxN<T>(point, point), (box, point) => box.Combine(point));
         }
     }
 
@@ -97,19 +96,19 @@ namespace GalmeRel
         {
             // Takes the smaller of both minima and the larger of both maxima per component, giving
             // the union box.
-            var xSorted = Minimum.SortComponents(other.Minimum);
-            var ySorted = Maximum.SortComponents(other.Maximum);
+            var minima = Minimum.SortComponents(other.Minimum);
+            var maxima = Maximum.SortComponents(other.Maximum);
 
-            return new BoundingBoxN<T>(xSorted.Min, ySorted.Max);
+            return new BoundingBoxN<T>(minima.Min, maxima.Max);
         }
 
         [Pure]
         public BoundingBoxN<T> Combine(T other)
         {
-            var xSorted = Minimum.SortComponents(other);
-            var ySorted = Maximum.SortComponents(other);
+            var minima = Minimum.SortComponents(other);
+            var maxima = Maximum.SortComponents(other);
 
-            return new BoundingBoxN<T>(xSorted.Min, ySorted.Max);
+            return new BoundingBoxN<T>(minima.Min, maxima.Max);
         }
 
         /// <summary>
@@ -154,7 +153,7 @@ namespace GalmeRel
         /// intervals are disjoint.
         /// </summary>
         [Pure]
-        static Range<float> sort(float mina, float maxa, float minb, float maxb)
+        static Range<float> overlapRange(float mina, float maxa, float minb, float maxb)
         {
             return mina < minb ? new Range<float>(minb, maxa) : new Range<float>(mina, maxb);
         }
@@ -202,14 +201,14 @@ namespace GalmeRel
                 if (!intervalsDoOverlap(Minimum[dim], Maximum[dim], staticBox.Minimum[dim], staticBox.Maximum[dim], 0f))
                     continue;
 
-                var intrs = sort(Minimum[dim], Maximum[dim], staticBox.Minimum[dim], staticBox.Maximum[dim]);
+                var overlap = overlapRange(Minimum[dim], Maximum[dim], staticBox.Minimum[dim], staticBox.Maximum[dim]);
 
                 // When this box starts first the range is flipped so the push is negative, moving
                 // it back toward lower values.
                 if (Minimum[dim] < staticBox.Minimum[dim])
-                    intrs = new Range<float>(intrs.Max, intrs.Min);
+                    overlap = new Range<float>(overlap.Max, overlap.Min);
 
-                var distance = Math.Abs(intrs.Max - intrs.Min);
+                var distance = Math.Abs(overlap.Max - overlap.Min);
 
                 if (distance < closest)
                 {
@@ -218,7 +217,7 @@ namespace GalmeRel
                     // stays nonzero.
                     result[pushDimension] = 0;
                     pushDimension = dim;
-                    result[dim] = intrs.Max - intrs.Min;
+                    result[dim] = overlap.Max - overlap.Min;
                 }
             }
 
@@ -238,14 +237,14 @@ namespace GalmeRel
 
             for (int i = 0; i < Minimum.Dimensions; i++)
             {
-                var sorted = new Range<float>(Math.Max(Minimum[i], other.Minimum[i]), Math.Min(Maximum[i], other.Maximum[i]));
+                var overlap = new Range<float>(Math.Max(Minimum[i], other.Minimum[i]), Math.Min(Maximum[i], other.Maximum[i]));
 
                 // The later start is past the earlier end on this axis, so there is no shared
                 // region.
-                if (sorted.Min > sorted.Max)
+                if (overlap.Min > overlap.Max)
                     return false;
                 else
-                    intersectionInfo[i] = sorted;
+                    intersectionInfo[i] = overlap;
             }
 
             var minimum = Minimum.Make(intersectionInfo.Select(t => t.Min));

@@ -182,8 +182,8 @@ namespace GalmeRel
 
         /// <summary>
         /// The center is the middle of the points' bounding box and the radius the farthest point
-        /// from it, which encloses all points but is not minimal; empty input throws from
-        /// FromPoints.
+        /// from it, which encloses all points but is not minimal; empty input gives a sphere of
+        /// radius 0 at the origin.
         /// </summary>
         public static BoundingSphere FromPoints(Float3[] points)
         {

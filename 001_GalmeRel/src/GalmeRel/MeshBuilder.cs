@@ -46,7 +46,7 @@ namespace GalmeRel
 
             // Normals and texture coordinates are passed as null, so the mesh holds only positions
             // and indices.
-            return new TriangleMesh(vertices, (Float3[])null, (Float2[])null, indices);
+            return new TriangleMesh(vertices, null, null, indices);
         }
 
         public static TriangleMesh ExtrudeSegment(LineSegment segment, float height)
@@ -65,17 +65,13 @@ namespace GalmeRel
             // Two triangles, 0-3-2 and 0-1-3, share the diagonal 0-3.
             var indexes = new[] { 0, 3, 2, 0, 1, 3 };
 
-            return new TriangleMesh(points, (Float3[])null, (Float2[])null, indexes);
+            return new TriangleMesh(points, null, null, indexes);
         }
 
         public static TriangleMesh ExtrudeSegments(IEnumerable<LineSegment> segments, float height)
         {
             // Starts from an empty mesh, so an empty input returns an empty mesh.
-            var result = new TriangleMesh(new Float3[0], new int[0]);
-
-            result = segments.Aggregate(result, (mesh, segment) => mesh.Combine(ExtrudeSegment(segment, height)));
-
-            return result;
+            return segments.Aggregate(new TriangleMesh(new Float3[0], new int[0]), (mesh, segment) => mesh.Combine(ExtrudeSegment(segment, height)));
         }
 
         public static TriangleMesh Rectangle(Float3[] points)
@@ -99,7 +95,7 @@ namespace GalmeRel
 
             var ind = new[] { 0, 3, 2, 0, 1, 3 };
 
-            return new TriangleMesh(pos, (Float3[])null, (Float2[])null, ind);
+            return new TriangleMesh(pos, null, null, ind);
         }
 
         public static TriangleMesh BuildCuboid(float x, float y, float z)

@@ -49,9 +49,8 @@ namespace GalmeRel
         [Pure, NotNull]
         public TriangleMesh Center()
         {
-            var bb = BoundingBoxN.FromPoints(Points);
-            var tr = bb.GetCenter();
-            return Transform(f3 => f3 - tr, f3 => f3);
+            var center = BoundingBoxN.FromPoints(Points).GetCenter();
+            return Transform(f3 => f3 - center, f3 => f3);
         }
 
         [Pure, NotNull]
@@ -161,7 +160,7 @@ namespace GalmeRel
             origin = Float3.TransformCoordinate(origin, inverse);
             direction = Float3.TransformNormal(direction, inverse);
 
-            Ray<Float3> ray2 = new Ray<Float3>(origin, direction);
+            Ray<Float3> localRay = new Ray<Float3>(origin, direction);
 
             // The coarse test uses the world-space ray against the world-space sphere.
             if(Intersect.Intersects(ray, volume, out dist))
@@ -177,16 +176,16 @@ namespace GalmeRel
                         float u;
                         float v;
 
-                        if(Intersect.Intersects(ray2, v0, v1, v2, out dist, out u, out v))
+                        if(Intersect.Intersects(localRay, v0, v1, v2, out dist, out u, out v))
                         {
                             // Intersect weights v2 by u and v1 by v; this rebuilds the hit in mesh space.
                             Float3 p = (1f - u - v) * v0 + v * v1 + u * v2;
-                            Float3 wp = Float3.TransformCoordinate(p, transform);
+                            Float3 worldPoint = Float3.TransformCoordinate(p, transform);
 
                             IntersectInformation hit = new IntersectInformation()
                             {
                                 Distance = dist,
-                                Point = wp,
+                                Point = worldPoint,
                                 PrimitiveIndex = i / 3,
                                 U = u,
                                 V = v
@@ -209,7 +208,7 @@ namespace GalmeRel
                         float u;
                         float v;
 
-                        if(Intersect.Intersects(ray2, v0, v1, v2, out dist, out u, out v))
+                        if(Intersect.Intersects(localRay, v0, v1, v2, out dist, out u, out v))
                         {
                             IntersectInformation hit = new IntersectInformation()
                             {

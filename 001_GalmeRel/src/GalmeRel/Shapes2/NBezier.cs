@@ -182,18 +182,18 @@ namespace GalmeRel.Shapes2
 			var resultMatrix = new TVector[order + 1][];
 			resultMatrix[0] = points.ToArray();
 
-			for (var i1 = 1; i1 < order + 1; i1++)
+			for (var row = 1; row < order + 1; row++)
 			{
-				var i2 = order + 1 - i1;
+				var rowLength = order + 1 - row;
 
-				resultMatrix[i1] = new TVector[i2];
+				resultMatrix[row] = new TVector[rowLength];
 
-				var point = resultMatrix[i1 - 1];
-				resultMatrix[i1][0] = point[0].Lerp(point[1], t);
+				var previousRow = resultMatrix[row - 1];
+				resultMatrix[row][0] = previousRow[0].Lerp(previousRow[1], t);
 
-				for (var i3 = 1; i3 < i2; i3++)
+				for (var column = 1; column < rowLength; column++)
 				{
-					resultMatrix[i1][i3] = point[i3].Lerp(point[i3 + 1], t);
+					resultMatrix[row][column] = previousRow[column].Lerp(previousRow[column + 1], t);
 				}
 			}
 

@@ -5,15 +5,13 @@ namespace GalmeRel.Shapes2
     public static class ShapeExtensions
     {
         /// <summary>
-        /// Merges the bounds of every segment into one box. Aggregate with a seed selector has no
-        /// seed value, so a shape with no segments throws.
+        /// Merges the bounds of every segment into one box; a shape with no segments gives the
+        /// default box, as Alpha's Aggregate does.
         /// </summary>
         public static BoundingBoxN<TVector> GetBounds<TVector>(this IShape<TVector> shape) where TVector : IVector<TVector>
         {
-            var res = shape.GetSegments().Aggregate((bezier => bezier.GetBounds()),
+            return shape.GetSegments().Aggregate((bezier => bezier.GetBounds()),
                 (n, bezier) => n.Combine(bezier.GetBounds()));
-
-            return res;
         }
     }
 }
