@@ -76,7 +76,7 @@ namespace GalmeRel
             if (fEndDeg < fStartDeg)
                 fEndDeg += 360f;                            // adjust if we go across the zero point
 
-            // Calulate our starting point and add that into the result first.
+            // Calculate our starting point and add that into the result first.
             float fAngleDeg = fStartDeg;                        // init around our circle for the draw
 
             Float2 vcPoint = vcCenter + new Float2(MathF.Cos(fAngleDeg * (float)(Math.PI / 180)) * fRadiusX,

@@ -26,11 +26,11 @@ namespace GalmeRel.Shapes2 {
 
             var boxesIntersectionAngle = boxesIntersection.GetPolarAngle();
             var knownAvoidDirectionDistance = boxesIntersection.Length();
-            var angles = staticAreaCenter.Subtract(movingAreaCenter).GetPolarAngle();
+            var centersAngle = staticAreaCenter.Subtract(movingAreaCenter).GetPolarAngle();
             // The search covers from a quarter turn below to a quarter turn above the two
             // reference angles, in steps of about 4 degrees.
-            var avoidDirectionSearchMinAngle = Math.Min(angles, boxesIntersectionAngle) - 1.5707964f;
-            var avoidDirectionSearchMaxAngle = Math.Max(angles, boxesIntersectionAngle) + 1.5707964f;
+            var avoidDirectionSearchMinAngle = Math.Min(centersAngle, boxesIntersectionAngle) - 1.5707964f;
+            var avoidDirectionSearchMaxAngle = Math.Max(centersAngle, boxesIntersectionAngle) + 1.5707964f;
 
             var rb = new RandomBox<float>();
             for (var angle = avoidDirectionSearchMinAngle; angle <= avoidDirectionSearchMaxAngle; angle += 0.06981317f) {
@@ -107,13 +107,13 @@ namespace GalmeRel.Shapes2 {
                             var p = r.CalculatePoint();
                             var start = bezier.GetControlPoints().First();
                             var end = bezier.GetControlPoints().Last();
-                            var s = p.DistanceTo(start);
-                            var t = p.DistanceTo(end);
+                            var distanceToStart = p.DistanceTo(start);
+                            var distanceToEnd = p.DistanceTo(end);
                             // A hit at a segment end could be counted twice, once by each
                             // neighbouring segment. It is allowed only when the query point itself
                             // sits on that end, and any other case forces a new random ray.
-                            if ((s < epsilon && !point.EpsilonEquals(start, epsilon)) ||
-                                (t < epsilon && !point.EpsilonEquals(end, epsilon))) {
+                            if ((distanceToStart < epsilon && !point.EpsilonEquals(start, epsilon)) ||
+                                (distanceToEnd < epsilon && !point.EpsilonEquals(end, epsilon))) {
                                 ray = new Ray<Float2>(point, Float2.MakeRandom().Normalize());
                                 restart = true;
                                 break;
@@ -150,10 +150,10 @@ namespace GalmeRel.Shapes2 {
             // other's counts.
             if (shapesWithHits.Count > 1) {
                 foreach (var kvp in shapesWithHits) {
-                    var intersection = kvp.Key.FindNearestPoint(point, epsilon);
-                    var d = intersection.DistanceTo(point);
-                    if (d < currentDistance) {
-                        currentDistance = d;
+                    var nearestPoint = kvp.Key.FindNearestPoint(point, epsilon);
+                    var distance = nearestPoint.DistanceTo(point);
+                    if (distance < currentDistance) {
+                        currentDistance = distance;
                         currentShape = kvp.Key;
                         intersectionCount = kvp.Value.Count;
                     }
