@@ -12,7 +12,6 @@ namespace GalmeRel
         /// </summary>
         public static float BinarySearchOpen([NotNull] Func<float, bool> criteria, float start, float startStep, float epsilon)
         {
-            var start2 = start;
             float step = startStep;
             if (Math.Abs(step) > epsilon/2)
             {
@@ -23,7 +22,7 @@ namespace GalmeRel
                 return BinarySearch(criteria, start, start + step, epsilon);
             }
 
-            return start2;
+            return start;
         }
 
         /// <summary>
