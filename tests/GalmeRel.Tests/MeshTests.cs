@@ -116,6 +116,12 @@ namespace GalmeRel.Tests
             Assert.Equal(new Float3(2, 4, 6), BoundingBoxN.FromPoints(cube.Transform(Translation(1, 2, 3)).Points).Maximum - new Float3(1, 2, 3));
             Assert.Equal(new Float3(11, 2, 3), cube.CalculateBoundingBox(Translation(10, 0, 0)).Minimum);
             Assert.Equal(new Float3(11.5f, 3, 4.5f), cube.CalculateBoundingSphere(Translation(10, 0, 0)).Center);
+
+            var c = (float)Math.Sqrt(0.5);
+            var turn = new Float4x4 { M11 = c, M12 = c, M21 = -c, M22 = c, M33 = 1, M44 = 1 };
+            var turnedBox = BoundingBoxN.FromPoints(cube.Transform(turn).Points);
+            Near(turnedBox.Minimum, cube.CalculateBoundingBox(turn).Minimum);
+            Near(turnedBox.Maximum, cube.CalculateBoundingBox(turn).Maximum);
         }
     }
 

@@ -130,14 +130,11 @@ namespace GalmeRel
         }
 
         /// <summary>
-        /// Only two corners are transformed, so a rotation can give a box with minimum above
-        /// maximum.
+        /// All eight corners are transformed, so under a rotation the box still encloses the mesh.
         /// </summary>
         public BoundingBoxN<Float3> CalculateBoundingBox(Float4x4 transform)
         {
-            Float3 min = Float3.TransformCoordinate(boundingBox.Minimum, transform);
-            Float3 max = Float3.TransformCoordinate(boundingBox.Maximum, transform);
-            return new BoundingBoxN<Float3>(min, max);
+            return boundingBox.Transform(transform);
         }
 
         public bool TestRayIntersection(Float4x4 transform, Ray<Float3> ray, out IntersectInformation[] hits)
